@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker only; any sorting happens wherever the attribute is read.
+/// </summary>
+public class SortedEnumPopupAttribute : PropertyAttribute { }
