@@ -194,7 +194,7 @@ public class BankView : MonoBehaviour
 				loanNewView.Setup(null);
 			}
 
-			foreach (Card card2 in Player.currentPlayer.decks[(int)Category.BankLoan])
+			foreach (Card card2 in Player.currentPlayer.decks[(int)CardCategory.Loan])
 			{
 				var go = GameObject.Instantiate<GameObject>(loanItemViewPrefab);
 				go.transform.SetParent(contentLoan, false);
@@ -218,7 +218,7 @@ public class BankView : MonoBehaviour
 			// list row.
 			depositShortView.Setup(0);
 
-			foreach (Card card2 in Player.currentPlayer.decks[(int)Category.BankDeposit])
+			foreach (Card card2 in Player.currentPlayer.decks[(int)CardCategory.Deposit])
 			{
 				// The base short and long deposit cards are skipped; only opened deposits get
 				// rows.

@@ -115,7 +115,7 @@ public class CameraMovement : MonoBehaviour
                 autoMoving = false;
             }
         }
-        else if (cameraMovingByMouse && !dragging && UIManager.instance.state == GameState.Play)
+        else if (cameraMovingByMouse && !dragging && UIManager.instance.state == UIState.Free)
         {
             Vector3 pos = _transform.position;
             // Speed grows by minScrollSpeed each frame: 100, 200 and so on, reaching 500 after

@@ -332,14 +332,14 @@ public class CharacterView : MonoBehaviour
         GameObject _character = characters[characterIndex];
         this._character = _character.GetComponent<Player>();
 
-        List<CharacterCard> characters = CardsDeck.instance.characterCards;
-        int randomCharacterIndex = UnityEngine.Random.Range(0, characters.Count);
+        List<CharacterCard> characterCards = CardsDeck.instance.characterCards;
+        int randomCharacterIndex = UnityEngine.Random.Range(0, characterCards.Count);
         // Rerolls so the same card is not picked twice in a row, unless there is only one card.
-        while (randomCharacterIndex == characterIndexInDeck && characters.Count > 1)
-            randomCharacterIndex = UnityEngine.Random.Range(0, characters.Count);
+        while (randomCharacterIndex == characterIndexInDeck && characterCards.Count > 1)
+            randomCharacterIndex = UnityEngine.Random.Range(0, characterCards.Count);
         characterIndexInDeck = randomCharacterIndex;
 
-        this._character.SetupFromCharacterCard(characters[randomCharacterIndex]);
+        this._character.SetupFromCharacterCard(characterCards[randomCharacterIndex]);
         Setup();
     }
 

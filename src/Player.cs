@@ -1564,9 +1564,9 @@ public class Player : MonoBehaviour {
 	}
 	
 	public HashSet<Card> GetRealty () {
-		HashSet<Card> realtyCards = new HashSet<Card>(this.decks[(int)CardCategory.RealtyEasy]);
+		HashSet<Card> realtyCards = new HashSet<Card>(this.decks[(int)CardCategory.RealtySmall]);
 		realtyCards.UnionWith(this.decks[(int)CardCategory.RealtyMedium]);
-		realtyCards.UnionWith(this.decks[(int)CardCategory.RealtyHard]);
+		realtyCards.UnionWith(this.decks[(int)CardCategory.RealtyBig]);
 		return realtyCards;
 	}
 	

@@ -115,11 +115,11 @@ public class SoundManager : MonoBehaviour {
 
 	public void PlayEnvironment()
 	{
-		// Ambient sound never starts while the game is Idle or before a GameManager exists.
+		// Ambient sound never starts while no game runs or before a GameManager exists.
 		if (!envSourse.isPlaying && 
 		    envSourse.volume > 0 &&
 		    GameManager.instance != null &&
-		    GameManager.instance.state != GameManager.GameState.Idle)
+		    GameManager.instance.state != GameState.NoGame)
 		{
 			envSourse.clip = environmentSound;
 			envSourse.Play();

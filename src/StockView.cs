@@ -172,7 +172,7 @@ public class StockView : MonoBehaviour
             title.text = stockCard.title + ": " + -stockCard.price + " " + Localization.units.currency + " " + Localization.StringForKey("stock_forItem");
         }
         playerCards = new List<Card>();
-        foreach (Card card in Player.currentPlayer.decks[(int)CardDeck.Stock])
+        foreach (Card card in Player.currentPlayer.decks[(int)CardCategory.Stock])
         {
             // All of the current player's holdings of this stock go into the dropdown, each kept
             // separately.
