@@ -1,0 +1,200 @@
+// Stand-in for the Unity engine's UnityEngine.Events and UnityEngine.UI (events, Graphic, Text, Image,
+// Selectable and its controls, ScrollRect, CanvasScaler): state and change events, no drawing (headless,
+// written from the game's calls); not the engine's code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		internal List<Delegate> listeners = new List<Delegate>();
+
+		public void RemoveAllListeners() { listeners.Clear(); }
+
+		// Listeners added at run time are not copied: an instantiated object gets an empty event.
+		internal UnityEventBase Fresh() { return (UnityEventBase)Activator.CreateInstance(GetType(), true); }
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.Events;
+
+	public class Graphic : UIBehaviour
+	{
+		public Color color = Color.white;
+	}
+	public class MaskableGraphic : Graphic { }
+
+	[RequireComponent(typeof(RectTransform))]
+	public class Text : MaskableGraphic
+	{
+		public string text = "";
+		public FontStyle fontStyle;
+		public int fontSize = 14;
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public Sprite sprite;
+		public Type type;
+		public float fillAmount = 1f;
+	}
+
+	[Serializable]
+	public struct ColorBlock
+	{
+		public Color normalColor, highlightedColor, pressedColor, disabledColor;
+	}
+	[Serializable]
+	public struct SpriteState
+	{
+		public Sprite highlightedSprite, pressedSprite, disabledSprite;
+	}
+
+	public class Selectable : UIBehaviour
+	{
+		public bool interactable = true;
+		public ColorBlock colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.white };
+		public SpriteState spriteState;
+	}
+
+	public class Button : Selectable
+	{
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+	}
+
+	public class Toggle : Selectable
+	{
+		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		[SerializeField] bool m_IsOn;
+		public bool isOn
+		{
+			get { return m_IsOn; }
+			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+		}
+	}
+
+	public class Slider : Selectable
+	{
+		[Serializable] public class SliderEvent : UnityEvent<float> { }
+		public SliderEvent onValueChanged = new SliderEvent();
+		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
+		public bool wholeNumbers;
+		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
+		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
+		public float value
+		{
+			get { return m_Value; }
+			set
+			{
+				float v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, m_MinValue, m_MaxValue);
+				if (v == m_Value) return;
+				m_Value = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+	}
+
+	public class InputField : Selectable
+	{
+		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
+		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
+		public SubmitEvent onEndEdit = new SubmitEvent();
+		public int characterLimit;
+		[SerializeField] string m_Text = "";
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				string v = value ?? "";
+				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+				if (v == m_Text) return;
+				m_Text = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+	}
+
+	public class Dropdown : Selectable
+	{
+		[Serializable]
+		public class OptionData
+		{
+			public string text;
+			public Sprite image;
+			public OptionData() { }
+			public OptionData(string text) { this.text = text; }
+		}
+		[Serializable] public class DropdownEvent : UnityEvent<int> { }
+		public DropdownEvent onValueChanged = new DropdownEvent();
+		public List<OptionData> options = new List<OptionData>();
+		[SerializeField] Text m_CaptionText;
+		[SerializeField] int m_Value;
+
+		// The label showing the chosen option; a child of its own when the scene gave none.
+		public Text captionText
+		{
+			get
+			{
+				if (m_CaptionText == null)
+				{
+					var go = new GameObject("Label");
+					go.transform.SetParent(transform, false);
+					m_CaptionText = go.AddComponent<Text>();
+				}
+				return m_CaptionText;
+			}
+			set { m_CaptionText = value; }
+		}
+		public int value
+		{
+			get { return m_Value; }
+			set
+			{
+				int v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1));
+				if (v == m_Value) return;
+				m_Value = v;
+				RefreshShownValue();
+				onValueChanged.Invoke(v);
+			}
+		}
+		public void RefreshShownValue() { if (m_Value < options.Count) captionText.text = options[m_Value].text; }
+	}
+
+	public class ScrollRect : UIBehaviour { }
+
+	public class CanvasScaler : UIBehaviour
+	{
+		public float scaleFactor = 1f, referencePixelsPerUnit = 100f, dynamicPixelsPerUnit = 1f;
+	}
+}
