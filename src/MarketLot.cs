@@ -17,4 +17,9 @@ public class MarketLot {
 		lifetime = _lifetime;
 		isOpportunity = _lifetime != -1;
 	}
+
+	// The lot's kind as the market shows it: an opportunity, or the card's category.
+	public string TypeToString() {
+		return Localization.StringForKey(isOpportunity ? "marketOpportunity" : card.category.ToString());
+	}
 }

@@ -1,0 +1,111 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MarketTests
+{
+	static Player PlayerAt(int index)
+	{
+		return GameManager.instance.players[index].GetComponent<Player>();
+	}
+
+	[Fact]
+	public void StocksStayUnderTheirMaxPriceOverManyMonths()
+	{
+		Harness.Boot();
+		Harness.NewGame(false);
+		var stocks = StockManager.instance;
+		Assert.NotEmpty(stocks.stockCards);
+		Assert.NotNull(stocks.realty);
+		// one stock close to the cap and falling hard
+		Card low = stocks.stockCards[0];
+		low.price = SettingsManager.stockMaxPrice - 2;
+		stocks.AdventureTime(low.id, StockTrend.Down, 5f);
+		int months = stocks.stockCards[1].stockHistory.Count;
+		for (int month = 0; month < 240; month++)
+		{
+			stocks.MonthlyUpdate();
+			foreach (Card card in stocks.stockCards)
+				Assert.InRange(card.price, int.MinValue + 1, System.Math.Min(SettingsManager.stockMaxPrice, card.stockMaxPrice));
+		}
+		Assert.Equal(months + 240, stocks.stockCards[1].stockHistory.Count);
+		Assert.Equal((float)stocks.realty.price / stocks.realty.stockHistory[0], stocks.realtyFactor);
+	}
+
+	[Fact]
+	public void AdventureTimeMovesTheNamedStocksTheirWay()
+	{
+		Harness.Boot();
+		Harness.NewGame(false);
+		var stocks = StockManager.instance;
+		Card up = stocks.stockCards[0], down = stocks.stockCards[1];
+		up.price = -10000;
+		down.price = -10000;
+		stocks.AdventureTime(up.id + "," + down.id + "#x", StockTrend.Up, 2f);
+		stocks.AdventureTime(down.id, StockTrend.Down, 2f);
+		for (int month = 0; month < 2; month++)
+			stocks.MonthlyUpdate();
+		Assert.True(up.price < -10000, "rising value: the price goes below " + up.price);
+		Assert.True(down.price > -10000, "falling value: " + down.price);
+		Assert.Equal(up.price, stocks.StockPriceForID(up.id + "#held"));
+	}
+
+	[Fact]
+	public void PriceForChanceInvertsChanceForPrice()
+	{
+		Harness.Boot();
+		foreach (CardCategory category in new[] { CardCategory.BusinessSmall, CardCategory.RealtySmall, CardCategory.People })
+		{
+			var card = new Card("c") { category = category, basePrice = -100000, price = -100000 };
+			int value = -card.price;
+			Assert.Equal(1f, Marketplace.ChanceForPrice(value, card));
+			Assert.Equal(1f, Marketplace.ChanceForPrice(value / 2, card));
+			Assert.Equal(0f, Marketplace.ChanceForPrice(value * 3, card));
+			foreach (float chance in new[] { 0f, 0.3f, 0.75f, 1f })
+				Assert.Equal(chance, Marketplace.ChanceForPrice(Marketplace.PriceForChance(chance, card), card), 3);
+		}
+	}
+
+	[Fact]
+	public void BoughtLotPaysItsSellerAtTheSellersNextTurn()
+	{
+		Harness.Boot();
+		Harness.NewGame(false, false);
+		Player seller = PlayerAt(0), buyer = PlayerAt(1);
+		Card business = CardsDeck.instance.GetDeck(CardCategory.BusinessSmall).First(c => seller.FindCard(c.id) == null && buyer.FindCard(c.id) == null);
+		seller.TakeCard(business);
+		var lot = new MarketLot(seller.FindCard(business.id), seller, 1000, -1);
+		seller.AddLotToMarket(lot);
+		Assert.Contains(lot, Marketplace.instance.lots);
+		Assert.Equal(Localization.StringForKey("BusinessSmall"), lot.TypeToString());
+
+		long sellerMoney = seller.money, buyerMoney = buyer.money;
+		buyer.BuyLot(lot);
+		Assert.Equal(buyerMoney - 1000, buyer.money);
+		Assert.NotNull(buyer.FindCard(business.id));
+		Assert.Equal(sellerMoney, seller.money);
+
+		seller.TurnBeginUpdate();
+		Assert.Equal(sellerMoney + 1000, seller.money);
+		Assert.Null(seller.FindCard(business.id));
+		Assert.DoesNotContain(lot, Marketplace.instance.lots);
+	}
+
+	[Fact]
+	public void OpportunityLotLeavesWhenItsLifetimeEnds()
+	{
+		Harness.Boot();
+		Harness.NewGame(false, false);
+		Player seller = PlayerAt(0);
+		Card realty = CardsDeck.instance.GetDeck(CardCategory.RealtyBig)[0];
+		var lot = new MarketLot(realty, seller, 500, Marketplace.LifetimeForOpportunity(realty));
+		seller.lots.Add(lot);
+		Assert.True(lot.isOpportunity);
+		Assert.Equal(Localization.StringForKey("marketOpportunity"), lot.TypeToString());
+		for (int turn = 1; turn < Marketplace.LifetimeForOpportunity(realty); turn++)
+			seller.TurnBeginUpdate();
+		Assert.Contains(lot, Marketplace.instance.lots);
+		seller.TurnBeginUpdate();
+		Assert.DoesNotContain(lot, Marketplace.instance.lots);
+	}
+}
