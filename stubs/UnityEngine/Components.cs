@@ -63,7 +63,41 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public string state;
-		public void Play(string stateName) { state = stateName; }
+		// The clips that the animation asset held; Play runs the one of that name and sends its events.
+		public List<AnimationClip> clips = new List<AnimationClip>();
+		AnimationClip playing;
+		float playTime;
+		int nextEvent;
+
+		public void Play(string stateName)
+		{
+			state = stateName;
+			playing = clips.Find(clip => clip.name == stateName);
+			playTime = 0;
+			nextEvent = 0;
+		}
+
+		void Update()
+		{
+			if (playing == null) return;
+			playTime += Time.deltaTime;
+			while (playing != null && nextEvent < playing.events.Count && playing.events[nextEvent].time <= playTime)
+			{
+				string function = playing.events[nextEvent++].functionName;
+				foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>()) Headless.Send(behaviour, function);
+			}
+		}
+	}
+
+	public class AnimationClip : Object
+	{
+		public List<AnimationEvent> events = new List<AnimationEvent>();
+	}
+
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
 	}
 
 	public class Texture2D : Object
