@@ -91,10 +91,14 @@ public static class GameScene
 		Texts(info, panel.transform, "title", "money", "cashflow", "income", "expense", "active", "passive", "time");
 		Bind(info, "playerTitle", title, "infoPanel", panel, "faderTitle", title, "faderInfo", panel, "player", player);
 		player.animatedStringsPool = new List<GameObject>();
+		// The money string's animation: it lets the next string start, then goes back to the pool.
+		var moneyAnimation = new AnimationClip { name = "MoneyAnimation" };
+		moneyAnimation.events.Add(new AnimationEvent { time = 0.3f, functionName = "FirstStep" });
+		moneyAnimation.events.Add(new AnimationEvent { time = 1f, functionName = "EndStep" });
 		for (int i = 0; i < 5; i++)
 		{
 			var money = Label(token.transform, "MoneyString").gameObject;
-			money.AddComponent<Animator>();
+			money.AddComponent<Animator>().clips.Add(moneyAnimation);
 			Bind(money.AddComponent<AnimatedSum>(), "player", player);
 			money.SetActive(false);
 			player.animatedStringsPool.Add(money);
