@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's player loop, Time, coroutines and Invoke, plus the Headless hooks that
-// drive it from tests and the runner (headless, written from the game's calls); not the engine's code.
+// Stand-in for the Unity engine's player loop (with OnMouse events on 2D colliders), Time, coroutines and
+// Invoke, plus the Headless hooks that drive it from tests and the runner (headless, written from the
+// game's calls); not the engine's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -217,6 +218,7 @@ namespace UnityEngine
 				foreach (Component c in toStart) if (!c.started && c.enabledCalled) { c.started = true; Send(c, "Start"); }
 			}
 			Broadcast("FixedUpdate");
+			MouseEvents();
 			Broadcast("Update");
 			foreach (Coroutine co in coroutines.ToArray())
 				if (!co.done && co.Ready)
@@ -237,10 +239,43 @@ namespace UnityEngine
 			FlushDestroys();
 			if (pendingScene != null) LoadPendingScene();
 		}
+		// OnMouseDown to the behaviours of the 2D collider under the pointer when the left button goes
+		// down, OnMouseDrag to them while it is held, OnMouseUp when it is released.
+		static GameObject mouseTarget;
+		static void MouseEvents()
+		{
+			string message = null;
+			if (Input.GetMouseButtonDown(0))
+			{
+				mouseTarget = ColliderUnderMouse();
+				message = "OnMouseDown";
+			}
+			else if (Input.GetMouseButton(0)) message = "OnMouseDrag";
+			else if (Input.GetMouseButtonUp(0)) message = "OnMouseUp";
+			if (mouseTarget == null || message == null) return;
+			foreach (MonoBehaviour b in mouseTarget.GetComponents<MonoBehaviour>())
+				if (b.enabled) Send(b, message);
+			if (message == "OnMouseUp") mouseTarget = null;
+		}
+		static GameObject ColliderUnderMouse()
+		{
+			Camera cam = Camera.main;
+			if (cam == null) return null;
+			Vector3 p = cam.ScreenToWorldPoint(Input.mousePosition);
+			foreach (BoxCollider2D box in LiveObjects().OfType<BoxCollider2D>())
+			{
+				Vector3 c = box.transform.position;
+				if (box.enabled && box.gameObject.activeInHierarchy && Mathf.Abs(p.x - c.x) <= box.size.x / 2 && Mathf.Abs(p.y - c.y) <= box.size.y / 2)
+					return box.gameObject;
+			}
+			return null;
+		}
+
+		// As in Unity, a behaviour enabled during a pass gets that message from the next pass on.
 		static void Broadcast(string message)
 		{
-			foreach (Component c in loopers.ToArray())
-				if (c.started && c.enabledCalled && !c.dead && Method(c.GetType(), message) != null) Send(c, message);
+			foreach (Component c in loopers.Where(c => c.started && c.enabledCalled).ToArray())
+				if (c.enabledCalled && !c.dead && Method(c.GetType(), message) != null) Send(c, message);
 		}
 
 		public static void Wait(float seconds)
@@ -257,6 +292,7 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			coroutines.Clear();
 			invokes.Clear();
+			mouseTarget = null;
 			building = false;
 			pendingScene = null;
 			Time.time = 0f;
@@ -264,7 +300,6 @@ namespace UnityEngine
 			Input.Clear();
 			quitRequested = false;
 			lastException = null;
-			Screen.SetResolution(1920, 1080, true);
 			Analytics.Analytics.events.Clear();
 			PlayerPrefs.Reload();
 		}

@@ -187,9 +187,10 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1920;
-		public static int height { get; private set; } = 1080;
-		public static bool fullScreen { get; set; } = true;
+		// Kept in PlayerPrefs, as the player keeps the window's mode from one run to the next.
+		public static int width { get { return PlayerPrefs.GetInt("Screen width", 1920); } }
+		public static int height { get { return PlayerPrefs.GetInt("Screen height", 1080); } }
+		public static bool fullScreen { get { return PlayerPrefs.GetInt("Screen fullscreen", 1) == 1; } set { PlayerPrefs.SetInt("Screen fullscreen", value ? 1 : 0); } }
 		public static float dpi { get { return 96f; } }
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static Resolution[] resolutions
@@ -200,7 +201,12 @@ namespace UnityEngine
 					.Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
 			}
 		}
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static void SetResolution(int w, int h, bool full)
+		{
+			PlayerPrefs.SetInt("Screen width", w);
+			PlayerPrefs.SetInt("Screen height", h);
+			fullScreen = full;
+		}
 	}
 
 	public static class Cursor
@@ -226,18 +232,23 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { keysNext.Add(key); }
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
 		public static void PressMouseButton(int button) { downNext.Add(button); }
+		// Down the next frame, then held until released; up the frame after the release.
+		public static void HoldMouseButton(int button) { downNext.Add(button); held.Add(button); }
+		public static void ReleaseMouseButton(int button) { if (held.Remove(button)) upNext.Add(button); }
+		static HashSet<int> held = new HashSet<int>();
 
 		internal static void NextFrame()
 		{
 			keysNow = keysNext;
 			keysNext = new HashSet<KeyCode>();
 			upNow = upNext;
-			upNext = downNow = downNext;
+			downNow = downNext;
+			upNext = new HashSet<int>(downNow.Where(b => !held.Contains(b)));
 			downNext = new HashSet<int>();
 		}
 		internal static void Clear()
 		{
-			keysNext.Clear(); keysNow.Clear(); downNext.Clear(); downNow.Clear(); upNext.Clear(); upNow.Clear();
+			keysNext.Clear(); keysNow.Clear(); downNext.Clear(); downNow.Clear(); upNext.Clear(); upNow.Clear(); held.Clear();
 			mousePosition = Vector3.zero;
 		}
 
@@ -250,7 +261,7 @@ namespace UnityEngine
 			if (name.Length == 3 && name[0] == '[' && char.IsDigit(name[1])) return GetKeyDown(KeyCode.Keypad0 + (name[1] - '0'));
 			return Enum.TryParse(name.Replace(" ", ""), true, out KeyCode k) && GetKeyDown(k);
 		}
-		public static bool GetMouseButton(int button) { return downNow.Contains(button); }
+		public static bool GetMouseButton(int button) { return downNow.Contains(button) || held.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return downNow.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return upNow.Contains(button); }
 	}
