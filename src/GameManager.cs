@@ -32,6 +32,8 @@ public class GameManager : MonoBehaviour {
 	// The walk of this turn: it ends when cellsPassed reaches walkEnd, then the cell's event fires.
 	int walkEnd;
 	bool cellEventFired;
+	// The walk is over and the fail view waits for the player to get out of debt.
+	bool turnEnding;
 
 	public int cellsInMonth {
 		get { return SettingsManager.cellsCountInMonth; }
@@ -73,6 +75,8 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public void SetupParty(List<GameObject> newPlayers, SavedGame savedGame) {
 		ResetParty();
+		// The log starts over with each party.
+		LogManager.instance.Clear();
 		players = new List<GameObject>(newPlayers);
 
 		int current = 0;
@@ -112,6 +116,7 @@ public class GameManager : MonoBehaviour {
 	void BeginTurn() {
 		Player player = currentPlayerScript;
 		state = GameState.Waiting;
+		turnEnding = false;
 		if (!player.isBot) {
 			UIManager.instance.balanceView.player = player;
 		}
@@ -130,6 +135,10 @@ public class GameManager : MonoBehaviour {
 	/// cards at once, so they are ready on arrival.
 	/// </summary>
 	public void MakeTurn() {
+		// No roll while the fail view holds the end of this turn.
+		if (turnEnding) {
+			return;
+		}
 		Player player = currentPlayerScript;
 		int dices = player.dicesCache[0];
 		player.dicesCache.RemoveAt(0);
@@ -151,7 +160,10 @@ public class GameManager : MonoBehaviour {
 	/// bot's roll, the next cell of the walk, the landing cell's event, and at last the turn's end.
 	/// </summary>
 	void Update() {
-		if (!checkQueue || UIManager.instance.state == UIState.Menu || UIManager.instance.OpenWindow()) {
+		UIManager ui = UIManager.instance;
+		// The fail view holds the turn, but not the booking of what is sold to cover the debt.
+		bool onlyFailView = ui.DebugGetOpenWindows().Trim() == ui.failView.name;
+		if (!checkQueue || ui.state == UIState.Menu || (ui.OpenWindow() && !(onlyFailView && actionsQueue.Count > 0))) {
 			return;
 		}
 		checkQueue = false;
@@ -169,7 +181,9 @@ public class GameManager : MonoBehaviour {
 
 		Player player = currentPlayerScript;
 		if (state == GameState.Waiting) {
-			if (player.isBot) {
+			if (turnEnding) {
+				EndTurn();
+			} else if (player.isBot) {
 				MakeTurn();
 			}
 		} else if (state == GameState.Moving) {
@@ -215,8 +229,12 @@ public class GameManager : MonoBehaviour {
 		Player player = currentPlayerScript;
 		boardCells[player.cellIndex].GetComponent<BoardCell>().TurnLight(false);
 		if (player.isBankrupt && !player.isBot) {
+			// Out of the move, so the sheet's rows and the services answer while the player sells.
+			state = GameState.Waiting;
+			turnEnding = true;
 			UIManager.instance.failView.Setup();
 			UIManager.instance.failView.Show();
+			UIManager.instance.UpdateState();
 			return;
 		}
 		player.turnsPassed++;

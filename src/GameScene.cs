@@ -38,13 +38,17 @@ public static class GameScene
 		var element = Rows();
 		var camera = new GameObject("Main Camera");
 		camera.AddComponent<Camera>().orthographicSize = 5;
-		var game = camera.AddComponent<GameManager>();
-		game.boardCells = Board();
-		game.playerPrefab = Token();
-		var collider = camera.AddComponent<BoxCollider2D>();
-		collider.size = new Vector2(32, 22);
-		Bind(camera.AddComponent<CameraMovement>(), "boardCollider", collider);
 		camera.AddComponent<CustomCursor>().pressedState = CursorState.Click;
+		// The board moves under the still camera (CameraMovement takes it to the negated token
+		// position), so it carries CameraMovement, its collider and the game manager beside it.
+		var cells = Board();
+		var board = cells[0].transform.parent.gameObject;
+		var game = board.AddComponent<GameManager>();
+		game.boardCells = cells;
+		game.playerPrefab = Token();
+		var collider = board.AddComponent<BoxCollider2D>();
+		collider.size = new Vector2(32, 22);
+		Bind(board.AddComponent<CameraMovement>(), "boardCollider", collider);
 
 		Canvas(element, game);
 	}
@@ -148,7 +152,9 @@ public static class GameScene
 		Services(ui);
 
 		var fail = View<FailView>(ui);
+		Bind(fail, "headerLabel", Label(fail.transform, "headerLabel", "#ui_failTitle"));
 		var step1 = Node("step1Object", fail.transform).transform;
+		Label(step1, "Text", "#ui_failText");
 		Btn(fail, "SellToCover", fail.LetsDoIt, "#ui_sell", step1);
 		Btn(fail, "GiveUp", fail.GameOver, "#ui_giveUp");
 		var step2 = Node("step2Object", fail.transform).transform;
@@ -204,11 +210,13 @@ public static class GameScene
 
 		// Slot one is always a human; the copies the view makes bind their own clicks.
 		var count = View<PlayersCountView>(ui);
+		Label(count.transform, "Title", "#ui_players");
 		Bind(count, "playerButtonOne", Btn(count, "Slot", null, "", Node("Slots", count.transform).transform).gameObject);
 		Btn(count, "Back", count.Back, "#ui_back");
 		Btn(count, "Next", count.ClickOnNextButton, "#ui_next");
 
 		var character = View<CharacterView>(ui, "characterView", "faderMain");
+		Label(character.transform, "Title", "#ui_character");
 		Field(character, "nameField", character.UpdatePlayerName, 24);
 		Bind(character, "elementView", element, "categoryView", Asset(Label(null, "CategoryRow").gameObject));
 		Btn(character, "PrevAvatar", () => character.ChangeAvatar(true), "<");
@@ -269,7 +277,7 @@ public static class GameScene
 		Texts(ev, stockRow, "stockPriceLabel", "stockSumLabel");
 		Numbers(ev, Field(ev, "stockCountField", ev.StockCountChanged, 6, stockRow), "StockMinus", "StockPlus", 1);
 		Btn(ev, "stockUpButton", () => ev.BuyStock(false), "#ui_buy");
-		Btn(ev, "stockDownButton", () => ev.BuyStock(true), "#stock_short");
+		Btn(ev, "stockDownButton", () => ev.BuyStock(true), "#ui_sellShort");
 		var evSell = Node("sellGroup", ev.transform);
 		var market = Node("marketPanel", evSell.transform);
 		Btn(ev, "marketButton", () => market.SetActive(!market.activeSelf), "#ui_market", evSell.transform);
