@@ -260,8 +260,9 @@ public class StockView : MonoBehaviour
         if (count == 0) return;
 
         Player.currentPlayer.SellStock(playerCard, count);
-        // An emptied holding closes the view. Otherwise it reopens with the same holding selected.
-        if (playerCard.stockCount == 0)
+        // An emptied holding (SellStock removes it, count untouched) closes the view. Otherwise it
+        // reopens with the same holding selected.
+        if (Player.currentPlayer.FindCard(playerCard.id) == null)
             Hide();
         else
             Setup(playerCard);

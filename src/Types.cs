@@ -19,7 +19,8 @@ public enum QueueItemType { BookkeeperTaking, BookkeeperRemoving, CloseLoan, Kic
 
 public enum GameState { NoGame, Menu, Waiting, Moving }
 
-public enum UIState { Free, Board, Menu, Blocked }
+// Board is the free state under another name: DebugView's forced dice wait for it.
+public enum UIState { Free, Board = Free, Menu, Blocked }
 
 public enum ChoiceType { Income, Business, Realty, Education }
 
