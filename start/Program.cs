@@ -22,5 +22,7 @@ public static class Program
 		}
 		if (!Headless.quitRequested)
 			Application.Quit();
+		// The engine's quit takes every object down (OnDestroy), so the analytics send their last events.
+		Headless.Reset();
 	}
 }

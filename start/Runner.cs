@@ -6,11 +6,12 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// The host's part: starts the game as its first scene did and carries out the console commands
-/// (call, click, set, key, mouse, wait, show, quit). The tests' harness goes through it too.
+/// (call, click, set, key, mouse, hover, drag, wait, show, quit). The tests' harness goes through it too.
 /// </summary>
 public static class Runner
 {
@@ -52,8 +53,13 @@ public static class Runner
 					break;
 				case "click": output = Click(parts[1]); break;
 				case "set": output = Set(parts[1], string.Join(" ", parts.Skip(2))); break;
-				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); break;
+				case "key":
+					foreach (string key in parts[1].Split('+'))
+						Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true));
+					break;
 				case "mouse": Input.SetMousePosition(new Vector3(Number(parts[1]), Number(parts[2]), 0)); break;
+				case "hover": Hover(parts.Length > 1 ? Widget(parts[1]) : null); break;
+				case "drag": Drag(new Vector3(Number(parts[1]), Number(parts[2]), 0), new Vector3(Number(parts[3]), Number(parts[4]), 0)); break;
 				case "wait": Headless.Wait(Number(parts[1])); break;
 				case "show": return Show();
 				case "quit": Application.Quit(); return string.Empty;
@@ -158,6 +164,38 @@ public static class Runner
 		return string.Empty;
 	}
 
+	static GameObject hovered;
+
+	/// <summary>
+	/// The pointer leaves the object it was over and enters this one (none: it only leaves), as the
+	/// pointer's enter and exit triggers see it.
+	/// </summary>
+	static void Hover(GameObject target)
+	{
+		foreach (var (go, type) in new[] { (hovered, EventTriggerType.PointerExit), (target, EventTriggerType.PointerEnter) })
+			if (go != null)
+				foreach (var trigger in go.GetComponents<EventTrigger>())
+					foreach (var entry in trigger.triggers.Where(e => e.eventID == type))
+						entry.callback.Invoke(new PointerEventData(EventSystem.current));
+		hovered = target;
+	}
+
+	/// <summary>
+	/// The left button held down at one screen point, the pointer moved to the other over ten frames,
+	/// and the button released.
+	/// </summary>
+	static void Drag(Vector3 from, Vector3 to)
+	{
+		Input.SetMousePosition(from);
+		Input.HoldMouseButton(0);
+		for (int i = 0; i <= 10; i++)
+		{
+			Headless.Frame();
+			Input.SetMousePosition(Vector3.Lerp(from, to, (i + 1) / 10f));
+		}
+		Input.ReleaseMouseButton(0);
+	}
+
 	static string Set(string spec, string value)
 	{
 		var go = Widget(spec);
@@ -183,6 +221,9 @@ public static class Runner
 		var open = ui.DebugGetOpenWindows().Trim().Replace(Environment.NewLine, ", ");
 		sb.AppendLine("open windows: " + (open.Length > 0 ? open : "none"));
 		sb.AppendLine("ui state: " + ui.state + ", game state: " + GameManager.instance.state);
+		// The board moves under the still camera: its offset is what the view shows.
+		var board = GameManager.instance.transform.position;
+		sb.AppendLine("board at " + board.x.ToString("0.##", CultureInfo.InvariantCulture) + " " + board.y.ToString("0.##", CultureInfo.InvariantCulture));
 		foreach (Transform view in ui.canvas.transform)
 		{
 			if (!view.gameObject.activeInHierarchy)
