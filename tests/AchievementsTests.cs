@@ -12,7 +12,7 @@ public class AchievementsTests
 		Harness.NewGame();
 		Player player = Player.currentPlayer;
 		Card dentist = CardsDeck.instance.GetCardByID("dentist");
-		string log = "has a healthy smile";
+		string log = "Achievement: a healthy smile";
 		System.Func<int> logged = () => LogManager.instance.text.text.Split('\n').Count(line => line.Contains(log));
 
 		// achievements.json: three dentist visits.
@@ -25,6 +25,5 @@ public class AchievementsTests
 		player.TakeCard(dentist);
 		player.TakeCard(dentist);
 		Assert.Equal(1, logged());
-		Assert.Contains(player.title + " " + log, LogManager.instance.text.text);
 	}
 }

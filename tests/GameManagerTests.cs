@@ -77,16 +77,59 @@ public class GameManagerTests
 		Harness.Boot();
 		Harness.NewGame(false, true);
 		Player human = Player.currentPlayer;
+		human.TakeCard(CardsDeck.instance.GetCardByID("coffee_stand"));
 		human.moneyOp(-human.money - 1000000, false);
 		Place(human, 2, 1);
 		Input.PressKey(KeyCode.Space);
 		Until(() => UIManager.instance.failView.isOn);
 		Assert.Same(human, Player.currentPlayer);
+		// out of the move, so the sheet's rows and the services answer; no roll meanwhile
+		Assert.Equal(UIState.Free, UIManager.instance.state);
+		gm.MakeTurn();
+		Assert.Equal(GameState.Waiting, gm.state);
+		// a card sold to cover the debt is booked at once, over the fail view
+		UIManager.instance.cardView.Show(human.FindCard("coffee_stand"));
+		Harness.Wait(0.5f);
+		Assert.Equal(string.Empty, Runner.Execute("click CardView.Sell") + Runner.Execute("click CardView.confirmButton"));
+		Harness.Wait(0.5f);
+		Assert.True(UIManager.instance.bookKeeper.isOn);
+		Assert.Null(human.FindCard("coffee_stand"));
+		Harness.Call("BookkeeperView.Hint");
+		Harness.Wait(0.5f);
+		Assert.False(UIManager.instance.bookKeeper.isOn);
+		Assert.True(UIManager.instance.failView.isOn);
 
 		human.moneyOp(2000000, false);
 		Harness.Call("FailView.ContinueGame");
 		Until(() => Player.currentPlayer != human);
 		Assert.True(Player.currentPlayer.isBot);
+	}
+
+	[Fact]
+	public void WinnerLeavesForTheNextHumanAndTheLastOneGivesUpToTheMenu()
+	{
+		Harness.Boot();
+		Harness.NewGame(false, false);
+		Player winner = Player.currentPlayer;
+		Player other = gm.players[1].GetComponent<Player>();
+		winner.moneyOp(SettingsManager.totalMoneyForWin, false);
+		Place(winner, gm.boardCells.Length - 1, 1);
+		Input.PressKey(KeyCode.Space);
+		for (int i = 0; i < 600 && !UIManager.instance.gameOverView.isOn; i++)
+			Headless.Frame();
+		Assert.True(Shows(Localization.StringForKey("gameover_winTitle")));
+		Harness.Call("GameOverView.ListItemSelected", "5");
+		Harness.Call("GameOverView.GoToMenu");
+		Assert.Single(gm.players);
+		Assert.Same(other, Player.currentPlayer);
+		Assert.True(UIManager.instance.balanceView.isOn);
+
+		Harness.Call("FailView.GameOver");
+		Assert.True(Shows(Localization.StringForKey("gameover_failTitle")));
+		Harness.Call("GameOverView.GoToMenu");
+		Assert.Equal(GameState.NoGame, gm.state);
+		Assert.True(UIManager.instance.menuView.isOn);
+		Assert.Null(Headless.lastException);
 	}
 
 	[Fact]

@@ -108,4 +108,38 @@ public class MarketTests
 		seller.TurnBeginUpdate();
 		Assert.DoesNotContain(lot, Marketplace.instance.lots);
 	}
+
+	[Fact]
+	public void AShortOpenedOnACardIsClosedOnTheExchangeForItsFall()
+	{
+		Harness.Boot();
+		Harness.NewGame(false);
+		Player player = Player.currentPlayer;
+		UIManager.instance.ShowEvent(CardsDeck.instance.GetDeck(CardCategory.Stock).First(c => c.shortPosition));
+		Harness.Wait(1);
+		Runner.Execute("set EventView.stockCountField 10");
+		Runner.Execute("click EventView.stockDownButton");
+		Harness.Wait(1);
+		Runner.Execute("call UIManager.CancelDialogs");
+		Card held = player.decks[(int)CardCategory.Stock].Single();
+		Card stock = StockManager.instance.StockCardForID(held.id);
+		int opened = held.priceOriginal;
+		// the market halves the price, as a month does
+		stock.price = opened / 2;
+		player.UpdateBalance();
+		long money = player.money;
+
+		Runner.Execute("click BalanceView.HUD/stockButton");
+		Harness.Wait(1);
+		Runner.Execute("click StockView.listContent/ListRow(Clone)#" + StockManager.instance.stockCards.IndexOf(stock));
+		Runner.Execute("set StockView.countField 4");
+		Runner.Execute("click StockView.sellButton");
+		Assert.Equal(money + 4 * (opened / 2 - opened), player.money);
+		Assert.Equal(6, held.stockCount);
+		// the rest, which the count field now holds, empties the holding and closes the view
+		Runner.Execute("click StockView.sellButton");
+		Assert.Null(player.FindCard(held.id));
+		Assert.False(UIManager.instance.stockView.isOn);
+		Assert.Null(Headless.lastException);
+	}
 }

@@ -47,10 +47,128 @@ public class StartTests
 	}
 
 	[Fact]
+	public void SettingsComeBackAtTheNextStart()
+	{
+		Harness.Boot();
+		Harness.Call("MenuView.Settings");
+		Harness.Wait(1);
+		foreach (var line in new[] { "set SettingsView.musicSlider 0.25", "set SettingsView.fullscreenToggle false",
+			"set SettingsView.resolutionDropdown 0", "set SettingsView.languageDropdown 0", "click SettingsView.Done" })
+			Assert.Equal(string.Empty, Runner.Execute(line));
+
+		// the same data folder, a new start
+		Headless.Reset();
+		Runner.Start();
+		Assert.Equal(0.25f, SettingsManager.instance.musicVolume);
+		Assert.False(Screen.fullScreen);
+		Assert.Equal(SettingsManager.allowedResolutions[0].width, Screen.width);
+		Assert.Equal("ru", Localization.currentLanguage);
+	}
+
+	[Fact]
+	public void EscapeInAGameOpensTheMenuWhereANewGameAsksFirstAndStartsAfresh()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		LogManager.instance.Message("from the old party");
+		// after the character screen's fade, which takes Escape as its own Back
+		Harness.Wait(1);
+		Input.PressKey(KeyCode.Escape);
+		Harness.Wait(1);
+		Assert.True(UIManager.instance.menuView.isOn);
+		Assert.True(Runner.Widget("MenuView.continueButton").activeSelf);
+		Runner.Execute("click MenuView.NewGame");
+		Harness.Wait(1);
+		Assert.True(UIManager.instance.dialogYesNoView.isOn);
+		Runner.Execute("click DialogYesNo.No");
+		Harness.Wait(1);
+		Assert.True(UIManager.instance.menuView.isOn);
+		Input.PressKey(KeyCode.Escape);
+		Harness.Wait(1);
+		Assert.False(UIManager.instance.menuView.isOn);
+		Assert.Equal(UIState.Free, UIManager.instance.state);
+
+		Input.PressKey(KeyCode.Escape);
+		Harness.Wait(1);
+		Runner.Execute("click MenuView.NewGame");
+		Harness.Wait(1);
+		Runner.Execute("click DialogYesNo.Yes");
+		Harness.Wait(1);
+		Harness.Call("PlayersCountView.ClickOnNextButton");
+		Harness.Call("CharacterView.NextCharacter");
+		Harness.Wait(1);
+		Assert.Single(GameManager.instance.players);
+		Assert.True(UIManager.instance.balanceView.isOn);
+		Assert.DoesNotContain("from the old party", LogManager.instance.text.text);
+	}
+
+	[Fact]
+	public void SiteLinkOpensAndQuitGoesOnlyAfterAYes()
+	{
+		Harness.Boot();
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		Runner.Execute("click MenuView.Site");
+		Console.SetOut(console);
+		Assert.StartsWith("OpenURL: http", output.ToString());
+		Runner.Execute("click MenuView.Quit");
+		Harness.Wait(1);
+		Runner.Execute("click DialogYesNo.No");
+		Assert.False(Headless.quitRequested);
+		Harness.Wait(1);
+		Runner.Execute("click MenuView.Quit");
+		Harness.Wait(1);
+		Runner.Execute("click DialogYesNo.Yes");
+		Assert.True(Headless.quitRequested);
+	}
+
+	[Fact]
+	public void TheBoardGlidesToTheTokenScrollsDragsAndStaysInBounds()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		Harness.Wait(1);
+		Transform board = GameManager.instance.transform;
+		Vector3 token = Player.currentPlayer.transform.localPosition;
+		// the token's corner of the board comes toward the camera as far as the bounds let it
+		Assert.True(board.position.x > 0 && board.position.y > 0);
+		Vector3 view = Camera.main.transform.position;
+		Assert.True(Vector2.Distance(Player.currentPlayer.transform.position, view) < Vector2.Distance(token, view) / 2);
+		Vector3 corner = board.position;
+
+		Runner.Execute("mouse " + (Screen.width - 1) + " 540");
+		Harness.Wait(1);
+		Assert.Equal(-corner.x, board.position.x, 3);
+		Runner.Execute("mouse 960 540");
+		Runner.Execute("drag 960 540 960 440");
+		Assert.True(board.position.y < corner.y);
+		Assert.Equal(-corner.x, board.position.x, 3);
+	}
+
+	[Fact]
 	public void AHiddenButtonIsNotPressed()
 	{
 		Harness.Boot();
 		Assert.Equal("not pressed: hidden", Runner.Execute("click MenuView.continueButton"));
 		Assert.True(UIManager.instance.menuView.isOn);
+	}
+
+	[Fact]
+	public void AnalyticsRunOutsideTheEditorAndSendTheirEventsWhenTheProgramEnds()
+	{
+		Harness.Boot();
+		Headless.Reset();
+		UnityEngine.Analytics.Analytics.enabled = false;
+		int flushes = UnityEngine.Analytics.Analytics.flushes;
+		var input = Console.In;
+		Console.SetIn(new StringReader("quit\n"));
+		try {
+			Program.Main();
+		} finally {
+			Console.SetIn(input);
+		}
+		Assert.True(UnityEngine.Analytics.Analytics.enabled);
+		Assert.Equal(flushes + 1, UnityEngine.Analytics.Analytics.flushes);
 	}
 }

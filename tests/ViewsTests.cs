@@ -68,4 +68,230 @@ public class ViewsTests
 		Assert.Equal(rows, content.childCount + pool.childCount);
 		Assert.Equal(shown, content.Cast<Transform>().Count(t => t.gameObject.activeSelf));
 	}
+
+	// Jobs 4-10, played as the runner's player does: a rich human with every bookkeeping finished.
+	static Player RichHuman()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		Player.currentPlayer.moneyOp(1000000, false);
+		return Player.currentPlayer;
+	}
+
+	// A player's press: after the window's fade, and it must be pressable.
+	static void Click(string spec)
+	{
+		Harness.Wait(0.5f);
+		Assert.Equal(string.Empty, Runner.Execute("click " + spec));
+	}
+
+	// Books whatever is queued through the hint, as a player with auto-balance does.
+	static void BookAll()
+	{
+		GameManager.instance.checkQueue = true;
+		for (int i = 0; i < 40 && (GameManager.instance.actionsQueue.Count > 0 || UIManager.instance.bookKeeper.isOn); i++)
+		{
+			Harness.Wait(0.25f);
+			if (UIManager.instance.bookKeeper.isOn)
+				Harness.Call("BookkeeperView.Hint");
+		}
+		Harness.Wait(0.5f);
+	}
+
+	static void ClickRow(BalanceState tab, Card card)
+	{
+		Harness.Call("BalanceView.UpdateUIFromButton", ((int)tab).ToString());
+		UIManager.instance.balanceView.content.Cast<Transform>().Select(t => t.GetComponent<BalanceRow>()).First(r => r != null && r.openCard != null && r.openCard.id == card.id).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Harness.Wait(0.5f);
+	}
+
+	[Fact]
+	public void EventCardTakesItsOptionAndAShortCostsNothingNow()
+	{
+		Player player = RichHuman();
+		Card shop = CardsDeck.instance.GetCardByID("online_shop");
+		long money = player.money;
+		UIManager.instance.ShowEvent(shop);
+		Assert.False(UIManager.instance.eventView.CanBeApplied);
+		Harness.Call("EventView.OptionSelected", "1");
+		Click("EventView.okButton");
+		Assert.Equal(money + shop.options[1].price, player.money);
+		BookAll();
+		UIManager.instance.ShowEvent(CardsDeck.instance.GetCardByID("техком"));
+		Runner.Execute("set EventView.stockCountField 4");
+		Click("EventView.stockDownButton");
+		BookAll();
+		Card held = player.decks[(int)CardCategory.Stock].Single();
+		Assert.True(held.shortPosition);
+		Assert.Equal(4, held.stockCount);
+		Assert.Equal(SettingsManager.shortPositionDuration, held.duration);
+		Assert.Equal(money + shop.options[1].price, player.money);
+	}
+
+	[Fact]
+	public void OpportunityGoesBackFromAScaleAndDealsThatScalesCard()
+	{
+		RichHuman();
+		UIManager.instance.ShowChoice(ChoiceType.Income);
+		Click("ChoiceView.button2");
+		Click("ChoiceView.Cancel");
+		Click("ChoiceView.button1");
+		Click("ChoiceView.button1");
+		Assert.Equal(CardCategory.BusinessSmall, UIManager.instance.eventView.card.category);
+		Assert.True(UIManager.instance.eventView.isOn);
+	}
+
+	[Fact]
+	public void EducationGoesBackToTheChoiceAndTakesTheSelectedCourse()
+	{
+		Player player = RichHuman();
+		// A finished degree lets the list go back to the choice.
+		player.TakeCard(CardsDeck.instance.GetCardByID("engineering_degree").DeepCopy());
+		foreach (Card degree in player.decks[(int)CardCategory.HighEducation])
+			degree.delayed.Clear();
+		player.UpdateBalance();
+		UIManager.instance.ShowChoice(ChoiceType.Education);
+		Click("ChoiceView.button2");
+		Click("EducationView.previewButton");
+		Assert.True(UIManager.instance.choiceView.isOn);
+		Click("ChoiceView.button2");
+		Harness.Call("EducationView.ListItemSelected", "1");
+		Card course = UIManager.instance.educationView.card;
+		long money = player.money;
+		Click("EducationView.okButton");
+		BookAll();
+		Assert.NotNull(player.FindCard(course.id));
+		Assert.Equal(money + course.price, player.money);
+	}
+
+	[Fact]
+	public void BookkeeperRowsDroppedOnTheirTabsLetDoneFinish()
+	{
+		Player player = RichHuman();
+		UIManager.instance.ShowEvent(CardsDeck.instance.GetCardByID("side_job"));
+		Click("EventView.okButton");
+		Harness.Wait(1);
+		BookkeeperView book = UIManager.instance.bookKeeper;
+		Assert.True(book.isOn);
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		var targets = (List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(book);
+		var rows = ((Transform)typeof(BookkeeperView).GetField("content", flags).GetValue(book)).Cast<Transform>().Select(t => t.GetComponent<Draggable>()).ToList();
+		for (int i = 0; i < rows.Count; i++)
+		{
+			var drop = new UnityEngine.EventSystems.PointerEventData(null) { position = UIManager.instance.balanceView.RectOfButton(targets[i]).position };
+			rows[i].OnBeginDrag(drop);
+			rows[i].OnEndDrag(drop);
+		}
+		Click("BookkeeperView.doneButton");
+		Assert.False(book.isOn);
+		Assert.NotNull(player.FindCard("side_job"));
+	}
+
+	[Fact]
+	public void BalanceRowsOpenTheBankTheStockAndTheTimeView()
+	{
+		Player player = RichHuman();
+		Card loan = player.TakeLoan(10000, 1, null);
+		Card tm = CardsDeck.instance.GetCardByID("tm1").DeepCopy();
+		player.TakeCard(tm, true);
+		UIManager.instance.ShowEvent(CardsDeck.instance.GetCardByID("золото"));
+		Runner.Execute("set EventView.stockCountField 1");
+		Click("EventView.stockUpButton");
+		BookAll();
+		// A month on, the course gives its hours.
+		player.MonthlyUpdate();
+		BookAll();
+		ClickRow(BalanceState.Passive, loan);
+		Assert.True(UIManager.instance.bankView.isOn);
+		ClickRow(BalanceState.Active, player.decks[(int)CardCategory.Stock].Single());
+		Assert.True(UIManager.instance.stockView.isOn);
+		Click("StockView.Close");
+		ClickRow(BalanceState.Time, tm);
+		Assert.True(UIManager.instance.timeView.isOn);
+	}
+
+	[Fact]
+	public void CardSoldAsALotAtTheSlidersPriceThenWithdrawn()
+	{
+		Player player = RichHuman();
+		Card wash = CardsDeck.instance.GetCardByID("car_wash").DeepCopy();
+		player.TakeCard(wash, true);
+		BookAll();
+		ClickRow(BalanceState.Active, wash);
+		Click("CardView.Sell");
+		Runner.Execute("set CardView.chanceSlider 0.5");
+		Click("CardView.confirmButton");
+		Assert.Equal(Helpers.MoneyRound(Marketplace.PriceForChance(0.5f, wash), 1f), player.lots.Single().price);
+		Click("MarketView.Close");
+		Click("CardView.stopButton");
+		Assert.Empty(player.lots);
+	}
+
+	[Fact]
+	public void LoanPaidPartlyAndLongDepositPaysItsInterestAfterAYear()
+	{
+		Player player = RichHuman();
+		Click("Canvas/BalanceView/HUD/bankButton");
+		Runner.Execute("set LoanNewView.sumSlider 0");
+		Click("LoanNewView.checkoutButton");
+		Click("BankView.Close");
+		BookAll();
+		Card loan = player.decks[(int)CardCategory.Loan].Single();
+		int months = loan.duration;
+		long money = player.money;
+		Click("Canvas/BalanceView/HUD/bankButton");
+		Runner.Execute("set BankView.panelLoan/contentLoan/LoanItem(Clone)/monthsSlider 2");
+		Click("BankView.panelLoan/contentLoan/LoanItem(Clone)/payButton");
+		Assert.Equal(months - 2, loan.duration);
+		Assert.Equal(money - 2 * loan.loanMonthlyMain, player.money);
+
+		Click("BankView.depositTab");
+		Runner.Execute("set BankView.panelDeposit/contentDeposit/DepositItem(Clone)/sumField 10000");
+		Click("BankView.panelDeposit/contentDeposit/DepositItem(Clone)/plusButton");
+		Click("BankView.Close");
+		BookAll();
+		Card deposit = player.decks[(int)CardCategory.Deposit].Single(c => c.id.StartsWith("@deposit_long"));
+		for (int i = 0; i < 12; i++)
+			player.MonthlyUpdate();
+		Assert.DoesNotContain(deposit, player.decks[(int)CardCategory.Deposit]);
+		Assert.Contains(Helpers.StringWithVars(Localization.StringForKey("logDepositLongClosed"), Helpers.VarsDictWithCard(deposit)), LogManager.instance.text.text);
+	}
+
+	[Fact]
+	public void HoveredButtonShowsItsHintBubbleAfterAWhile()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		Runner.Execute("hover UIManager.turnButton");
+		Assert.False(HintBubble.isOn);
+		Harness.Wait(HintBubble.delay);
+		Assert.True(HintBubble.isOn);
+		Assert.Equal(Localization.StringForKey("hint_turn"), HintBubble.titleText.text);
+		Runner.Execute("hover");
+		Harness.Wait(1);
+		Assert.False(HintBubble.bubbleRect.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void DebugPanelGivesMoneyMovesTheStocksAndForcesTheDice()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", "1");
+		try {
+			Harness.Boot();
+			Harness.NewGame();
+			Player player = Player.currentPlayer;
+			long money = player.money;
+			Runner.Execute("click DebugView.MoreGold");
+			Assert.Equal(money + 30000, player.money);
+			int months = StockManager.instance.realty.stockHistory.Count;
+			Runner.Execute("click DebugView.PokeStock");
+			Assert.Equal(months + 1, StockManager.instance.realty.stockHistory.Count);
+			// Shift and a digit, on the board
+			Runner.Execute("key LeftShift+Alpha3");
+			Harness.Wait(3);
+			Assert.Equal(3, player.cellIndex);
+		} finally {
+			System.Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", null);
+		}
+	}
 }
