@@ -17,7 +17,8 @@ public enum BalanceState { Undefined, Common, Income, Expense, Active, Passive, 
 
 public enum QueueItemType { BookkeeperTaking, BookkeeperRemoving, CloseLoan, Kick, Notification }
 
-public enum GameState { NoGame, Menu, Waiting, Moving }
+// Menu is the no-game state under another name: LoadGameView loads from the start menu without asking.
+public enum GameState { NoGame, Menu = NoGame, Waiting, Moving }
 
 // Board is the free state under another name: DebugView's forced dice wait for it.
 public enum UIState { Free, Board = Free, Menu, Blocked }

@@ -210,8 +210,8 @@ public class GameManagerTests
 		Runner.Start();
 		Harness.Call("MenuView.LoadGame");
 		int row = SaveLoad.savedGames.FindIndex(g => g.gameId == gameId && !g.auto);
+		// from the start menu a load asks nothing
 		Harness.Call("LoadGameView.RowSelected", row.ToString());
-		Harness.Call("DialogYesNo.Yes");
 		Headless.Frame();
 
 		Assert.Equal(gameId, gm.gameId);

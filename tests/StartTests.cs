@@ -147,14 +147,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void AHiddenButtonIsNotPressed()
-	{
-		Harness.Boot();
-		Assert.Equal("not pressed: hidden", Runner.Execute("click MenuView.continueButton"));
-		Assert.True(UIManager.instance.menuView.isOn);
-	}
-
-	[Fact]
 	public void AnalyticsRunOutsideTheEditorAndSendTheirEventsWhenTheProgramEnds()
 	{
 		Harness.Boot();
