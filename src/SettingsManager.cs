@@ -96,6 +96,7 @@ public class SettingsManager : MonoBehaviour {
 	public static string businessPlanVar = "биплан"; // чтобы не хардкодить 
 	public static string realtyCardID = "недвижимость";
 	public static string mutualFundCardID = "пиф";
+	public static string reportUrl; // where IssueReporter sends reports
 
 	public static float realtyRoundFactor = 10;
 
@@ -361,6 +362,8 @@ public class SettingsManager : MonoBehaviour {
 				realtyCardID = jsonObj.str.ToLower(); else
 			if (key == "mutualFundCardID")
 				mutualFundCardID = jsonObj.str.ToLower(); else
+			if (key == "reportUrl")
+				reportUrl = jsonObj.str; else
 
 			// Variable limitations
 			if (key == "moodBase")

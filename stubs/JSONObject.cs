@@ -50,17 +50,6 @@ public class JSONObject
 	}
 
 	public bool IsObject { get { return type == Type.OBJECT; } }
-	public bool IsArray { get { return type == Type.ARRAY; } }
-	public bool IsString { get { return type == Type.STRING; } }
-	public bool IsNumber { get { return type == Type.NUMBER; } }
-	public bool IsBool { get { return type == Type.BOOL; } }
-	public bool IsNull { get { return type == Type.NULL; } }
-
-	public bool HasField(string name) { return keys.Contains(name); }
-	public JSONObject GetField(string name) { int k = keys.IndexOf(name); return k < 0 ? null : list[k]; }
-	public JSONObject this[string name] { get { return GetField(name); } }
-	public JSONObject this[int index] { get { return list[index]; } }
-	public int Count { get { return list.Count; } }
 
 	// An object's members with their values as text (strings as they are, numbers and bools printed).
 	public Dictionary<string, string> ToDictionary()

@@ -55,8 +55,7 @@ namespace Assets.Scripts.Utils {
             }
             report.AppendLine(LogManager.instance.text.text);
 
-            TextAsset settings = Resources.Load("Database/settings") as TextAsset;
-            string url = new JSONObject(Helpers.RemoveComments(settings.text), -2, false, false).GetField("reportUrl").str;
+            string url = SettingsManager.reportUrl;
             try {
                 using (HttpClient client = new HttpClient()) {
                     client.PostAsync(url, new StringContent(report.ToString(), Encoding.UTF8)).Result.EnsureSuccessStatusCode();
