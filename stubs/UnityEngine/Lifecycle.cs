@@ -1,11 +1,12 @@
-// Stand-in for the Unity engine's player loop (with OnMouse events on 2D colliders), Time, coroutines and
-// Invoke, plus the Headless hooks that drive it from tests and the runner (headless, written from the
-// game's calls); not the engine's code.
+// Stand-in for the Unity engine's player loop (with OnMouse events on 2D colliders and UI drags), Time,
+// coroutines and Invoke, plus the Headless hooks that drive it from tests and the runner (headless,
+// written from the game's calls); not the engine's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -244,6 +245,7 @@ namespace UnityEngine
 		static GameObject mouseTarget;
 		static void MouseEvents()
 		{
+			if (UIDrag()) return;
 			string message = null;
 			if (Input.GetMouseButtonDown(0))
 			{
@@ -256,6 +258,43 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in mouseTarget.GetComponents<MonoBehaviour>())
 				if (b.enabled) Send(b, message);
 			if (message == "OnMouseUp") mouseTarget = null;
+		}
+		// The UI takes the press first: the drag handler on or above the topmost graphic under the pointer
+		// gets OnBeginDrag once the held pointer has moved, OnDrag each frame while held, OnEndDrag on release.
+		static MonoBehaviour dragTarget;
+		static bool dragStarted;
+		static Vector3 pressedAt;
+		static bool UIDrag()
+		{
+			var data = new PointerEventData(null) { position = Input.mousePosition };
+			if (Input.GetMouseButtonDown(0))
+			{
+				var hits = new List<RaycastResult>();
+				EventSystem.current.RaycastAll(data, hits);
+				dragTarget = null;
+				for (Transform t = hits.Count > 0 ? hits[0].gameObject.transform : null; t != null && dragTarget == null; t = t.parent)
+					dragTarget = t.GetComponents<MonoBehaviour>().FirstOrDefault(b => b is IBeginDragHandler && b.isActiveAndEnabled);
+				dragStarted = false;
+				pressedAt = Input.mousePosition;
+				return dragTarget != null;
+			}
+			if (dragTarget == null) return false;
+			try
+			{
+				if (!Input.GetMouseButton(0))
+				{
+					if (dragStarted) (dragTarget as IEndDragHandler)?.OnEndDrag(data);
+					dragTarget = null;
+				}
+				else if (dragStarted || Input.mousePosition != pressedAt)
+				{
+					if (!dragStarted) ((IBeginDragHandler)dragTarget).OnBeginDrag(data);
+					dragStarted = true;
+					(dragTarget as IDragHandler)?.OnDrag(data);
+				}
+			}
+			catch (Exception e) { dragTarget = null; Report(e); }
+			return true;
 		}
 		static GameObject ColliderUnderMouse()
 		{
@@ -293,6 +332,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			mouseTarget = null;
+			dragTarget = null;
 			building = false;
 			pendingScene = null;
 			Time.time = 0f;

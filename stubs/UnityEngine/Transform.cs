@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Transform, RectTransform and RectTransformUtility (headless, flat maths:
-// position = parent's position + localPosition, no rotation or scale), written from the game's calls;
-// not the engine's code.
+// position = parent's position + localPosition, no rotation or scale; on the canvas a unit is a pixel and
+// (0, 0) the middle of the screen), written from the game's calls; not the engine's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -110,13 +110,13 @@ namespace UnityEngine
 		{
 			Vector3 p = rect.position;
 			Rect r = rect.rect;
-			float dx = screenPoint.x - p.x, dy = screenPoint.y - p.y;
-			return dx >= r.x && dx <= r.x + r.width && dy >= r.y && dy <= r.y + r.height;
+			float dx = screenPoint.x - Screen.width / 2f - p.x, dy = screenPoint.y - Screen.height / 2f - p.y;
+			return dx >= r.x && dx < r.x + r.width && dy >= r.y && dy < r.y + r.height;
 		}
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
 		{
 			Vector3 p = rect.position;
-			localPoint = new Vector2(screenPoint.x - p.x, screenPoint.y - p.y);
+			localPoint = new Vector2(screenPoint.x - Screen.width / 2f - p.x, screenPoint.y - Screen.height / 2f - p.y);
 			return true;
 		}
 	}

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's UnityEngine.Events and UnityEngine.UI (events, Graphic, Text, Image,
-// Selectable and its controls, ScrollRect, CanvasScaler): state and change events, no drawing (headless,
-// written from the game's calls); not the engine's code.
+// Selectable and its controls, ScrollRect, VerticalLayoutGroup, CanvasScaler): state and change events,
+// no drawing (headless, written from the game's calls); not the engine's code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -192,6 +192,22 @@ namespace UnityEngine.UI
 	}
 
 	public class ScrollRect : UIBehaviour { }
+
+	// Stacks its active children from its top edge down, each frame (no padding, no child sizing).
+	public class VerticalLayoutGroup : UIBehaviour
+	{
+		public float spacing;
+		void LateUpdate()
+		{
+			float y = ((RectTransform)transform).sizeDelta.y / 2f;
+			foreach (Transform child in transform)
+				if (child.gameObject.activeSelf && child is RectTransform rt)
+				{
+					rt.localPosition = new Vector3(0f, y - rt.sizeDelta.y / 2f, 0f);
+					y -= rt.sizeDelta.y + spacing;
+				}
+		}
+	}
 
 	public class CanvasScaler : UIBehaviour
 	{
