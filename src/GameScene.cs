@@ -125,6 +125,8 @@ public static class GameScene
 
 		// The HUD: the balance sheet with the turn and service buttons.
 		var balance = View<BalanceView>(ui);
+		// UIManager puts the views in the middle of the screen; places inside count from there, in pixels.
+		Place(balance, 0, 0, 800, 1000);
 		var hud = Node("HUD", balance.transform).transform;
 		Hint(Btn(ui, "turnButton", game.MakeTurn, "#ui_turn", hud), "#hint_turn");
 		Btn(ui, "unlockStateButton", ui.UpdateState, null, hud);
@@ -138,7 +140,10 @@ public static class GameScene
 		{
 			int tab = i;
 			var name = ((BalanceState)i).ToString();
-			tabs.Add(Btn(balance, "Tab" + name, () => balance.UpdateUIFromButton(tab), "#balance_" + name.ToLower()).GetComponent<Image>());
+			var button = Btn(balance, "Tab" + name, () => balance.UpdateUIFromButton(tab), "#balance_" + name.ToLower());
+			// The tabs side by side along the sheet's top edge.
+			Place(button, -300 + 100 * tabs.Count, 460, 96, 60);
+			tabs.Add(button.GetComponent<Image>());
 		}
 		var scroll = Node("scrollRect", balance.transform);
 		scroll.AddComponent<ScrollRect>();
@@ -320,7 +325,14 @@ public static class GameScene
 		}
 
 		var book = View<BookkeeperView>(ui, "bookKeeper");
+		Place(book, 0, 0, 600, 800);
+		// The rows one under another, to be dragged onto the sheet's tabs.
+		var rows = Node("content", book.transform);
+		Place(rows.transform, 0, 100, 500, 400);
+		rows.AddComponent<VerticalLayoutGroup>().spacing = 10;
+		Bind(book, "content", Rect(rows));
 		var item = Node("BookItem", null);
+		Place(item.transform, 0, 0, 500, 60);
 		item.AddComponent<Image>();
 		item.AddComponent<Draggable>();
 		var row = item.AddComponent<TitleAndValueRow>();
@@ -582,6 +594,15 @@ public static class GameScene
 	{
 		foreach (var field in fields)
 			Bind(owner, field, Label(parent, field));
+	}
+
+	/// <summary>
+	/// A plain rectangle: its centre from the parent's centre and its size, in pixels.
+	/// </summary>
+	static void Place(Component component, float x, float y, float width, float height)
+	{
+		Rect(component).anchoredPosition = new Vector2(x, y);
+		Rect(component).sizeDelta = new Vector2(width, height);
 	}
 
 	static RectTransform Rect(Component component)

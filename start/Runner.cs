@@ -248,8 +248,10 @@ public static class Runner
 			var labels = new List<string>();
 			Labels(node, labels);
 			sb.AppendLine("  button " + PathOf(node) + (labels.Count > 0 ? " \"" + string.Join(" | ", labels) + "\"" : string.Empty)
-				+ ": " + (WhyNotPressable(button) ?? "pressable"));
+				+ ": " + (WhyNotPressable(button) ?? "pressable") + At(node));
 		}
+		else if (go.GetComponent<Draggable>() is Draggable drag && drag.isActiveAndEnabled && At(node).Length > 0)
+			sb.AppendLine("  draggable " + PathOf(node) + At(node));
 		else if (input != null) sb.AppendLine("  field " + PathOf(node) + " = \"" + input.text + "\"");
 		else if (slider != null) sb.AppendLine("  slider " + PathOf(node) + " = " + slider.value + " (" + slider.minValue + ".." + slider.maxValue + ")");
 		else if (toggle != null) sb.AppendLine("  toggle " + PathOf(node) + " = " + toggle.isOn);
@@ -261,6 +263,17 @@ public static class Runner
 		foreach (Transform child in node)
 			if (child.gameObject.activeSelf)
 				ShowTree(child, sb);
+	}
+
+	/// <summary>
+	/// " at x,y": the screen point of a rectangle's middle, for `drag`; nothing for an object of no size.
+	/// </summary>
+	static string At(Transform node)
+	{
+		var rect = node as RectTransform;
+		if (rect == null || rect.sizeDelta.x == 0)
+			return string.Empty;
+		return " at " + Mathf.RoundToInt(rect.position.x + Screen.width / 2f) + "," + Mathf.RoundToInt(rect.position.y + Screen.height / 2f);
 	}
 
 	static void Labels(Transform node, List<string> labels)

@@ -175,16 +175,24 @@ public class ViewsTests
 		Assert.True(book.isOn);
 		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 		var targets = (List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(book);
-		var rows = ((Transform)typeof(BookkeeperView).GetField("content", flags).GetValue(book)).Cast<Transform>().Select(t => t.GetComponent<Draggable>()).ToList();
+		var rows = (List<GameObject>)typeof(BookkeeperView).GetField("rows", flags).GetValue(book);
+		// A row dropped on another tab beeps and stays to be dragged again.
+		DragTo(rows[0], targets[0] == BalanceState.Expense ? BalanceState.Income : BalanceState.Expense);
+		Assert.True(rows[0].GetComponent<Draggable>().enabled);
+		Assert.Contains(Headless.LiveObjects().OfType<AudioSource>(), s => s.clip != null && s.clip.name == "beepSound");
 		for (int i = 0; i < rows.Count; i++)
-		{
-			var drop = new UnityEngine.EventSystems.PointerEventData(null) { position = UIManager.instance.balanceView.RectOfButton(targets[i]).position };
-			rows[i].OnBeginDrag(drop);
-			rows[i].OnEndDrag(drop);
-		}
+			DragTo(rows[i], targets[i]);
 		Click("BookkeeperView.doneButton");
 		Assert.False(book.isOn);
 		Assert.NotNull(player.FindCard("side_job"));
+	}
+
+	// The left button held on the row (its middle, on the screen) and let go on the tab.
+	static void DragTo(GameObject row, BalanceState tab)
+	{
+		Vector3 middle = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+		Vector3 from = row.transform.position + middle, to = UIManager.instance.balanceView.RectOfButton(tab).position + middle;
+		Assert.Equal(string.Empty, Runner.Execute(System.FormattableString.Invariant($"drag {from.x} {from.y} {to.x} {to.y}")));
 	}
 
 	[Fact]
