@@ -148,7 +148,11 @@ public static class GameScene
 		var scroll = Node("scrollRect", balance.transform);
 		scroll.AddComponent<ScrollRect>();
 		scroll.AddComponent<ScrollSensitivity>();
-		Bind(balance, "tabImages", tabs, "scrollRect", scroll.GetComponent<RectTransform>(), "content", Node("content", scroll.transform).GetComponent<RectTransform>(),
+		// The sheet's rows one under another, to be dragged into the bookkeeper when a card leaves.
+		var sheetRows = Node("content", scroll.transform);
+		Place(sheetRows.transform, 0, 0, 700, 0);
+		sheetRows.AddComponent<VerticalLayoutGroup>().spacing = 5;
+		Bind(balance, "tabImages", tabs, "scrollRect", scroll.GetComponent<RectTransform>(), "content", Rect(sheetRows),
 			"incomeRect", Rect(tabs[1]), "expenseRect", Rect(tabs[2]), "activeRect", Rect(tabs[3]), "passiveRect", Rect(tabs[4]), "timeRect", Rect(tabs[5]));
 		View<LogManager>(ui, "logView");
 
@@ -411,6 +415,7 @@ public static class GameScene
 	static GameObject Rows()
 	{
 		var element = TitleValueRow("ElementRow");
+		Place(element.transform, 0, 0, 700, 40);
 		element.AddComponent<Image>();
 		var button = element.AddComponent<Button>();
 		element.AddComponent<Draggable>();
