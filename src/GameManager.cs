@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Runs the party: whose turn it is, the dice, the walk of the token, the cell's event and the
 /// queue of actions (notifications, bookkeeping, loans to close, players to kick) between them.
-/// Sits on the main camera object beside CameraMovement.
+/// Sits on the board object beside CameraMovement, which moves the board under the camera.
 /// </summary>
 public class GameManager : MonoBehaviour {
 	public static GameManager instance;
@@ -161,9 +161,11 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	void Update() {
 		UIManager ui = UIManager.instance;
+		if (!checkQueue || ui.state == UIState.Menu) {
+			return;
+		}
 		// The fail view holds the turn, but not the booking of what is sold to cover the debt.
-		bool onlyFailView = ui.DebugGetOpenWindows().Trim() == ui.failView.name;
-		if (!checkQueue || ui.state == UIState.Menu || (ui.OpenWindow() && !(onlyFailView && actionsQueue.Count > 0))) {
+		if (ui.OpenWindow() && !(actionsQueue.Count > 0 && ui.DebugGetOpenWindows().Trim() == ui.failView.name)) {
 			return;
 		}
 		checkQueue = false;

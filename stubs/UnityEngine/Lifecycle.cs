@@ -266,6 +266,7 @@ namespace UnityEngine
 		static Vector3 pressedAt;
 		static bool UIDrag()
 		{
+			if (dragTarget == null && !Input.GetMouseButtonDown(0)) return false;
 			var data = new PointerEventData(null) { position = Input.mousePosition };
 			if (Input.GetMouseButtonDown(0))
 			{
