@@ -71,10 +71,13 @@ public class GameManager : MonoBehaviour {
 
 	/// <summary>
 	/// Starts a party with these tokens: a new one when savedGame is null, else the saved one
-	/// from its market and current player. Any party still on the board is cleared first.
+	/// from its market and current player, whose turn had begun when it was saved. Any party
+	/// still on the board is cleared first, with its windows.
 	/// </summary>
 	public void SetupParty(List<GameObject> newPlayers, SavedGame savedGame) {
 		ResetParty();
+		UIManager.instance.HideDialogs();
+		UIManager.instance.HideServices();
 		// The log starts over with each party.
 		LogManager.instance.Clear();
 		players = new List<GameObject>(newPlayers);
@@ -97,6 +100,10 @@ public class GameManager : MonoBehaviour {
 				player.dicesCache.Add(UnityEngine.Random.Range(1, SettingsManager.dicesSides + 1));
 			}
 			player.UpdateBalance();
+			// The history's first point, so even a party over in its first month has a graph.
+			if (savedGame == null) {
+				player.MakeSnapForHistory();
+			}
 		}
 
 		firstPlayer = players[0].GetComponent<Player>();
@@ -105,7 +112,7 @@ public class GameManager : MonoBehaviour {
 		UIManager.instance.balanceView.player = nextRealPlayer;
 		UIManager.instance.ShowHUD();
 		UIManager.instance.HideMenu();
-		BeginTurn();
+		BeginTurn(savedGame == null);
 	}
 
 	void SetCurrentPlayer(GameObject playerObj) {
@@ -113,14 +120,20 @@ public class GameManager : MonoBehaviour {
 		currentPlayerScript = playerObj.GetComponent<Player>();
 	}
 
-	void BeginTurn() {
+	/// <summary>
+	/// The player's turn starts; update is false only for a loaded game, whose turn start (stocks,
+	/// lots) ran before it was saved.
+	/// </summary>
+	void BeginTurn(bool update = true) {
 		Player player = currentPlayerScript;
 		state = GameState.Waiting;
 		turnEnding = false;
 		if (!player.isBot) {
 			UIManager.instance.balanceView.player = player;
 		}
-		player.TurnBeginUpdate();
+		if (update) {
+			player.TurnBeginUpdate();
+		}
 		UIManager.instance.balanceView.UpdateUI(BalanceState.Undefined);
 		boardCells[player.cellIndex].GetComponent<BoardCell>().TurnLight(true);
 		UIManager.instance.ShowTurnMessage(player.title);
@@ -164,8 +177,12 @@ public class GameManager : MonoBehaviour {
 		if (!checkQueue || ui.state == UIState.Menu) {
 			return;
 		}
-		// The fail view holds the turn, but not the booking of what is sold to cover the debt.
-		if (ui.OpenWindow() && !(actionsQueue.Count > 0 && ui.DebugGetOpenWindows().Trim() == ui.failView.name)) {
+		// The fail view holds the turn, but not the booking of what is sold to cover the debt:
+		// with no other window open the queue goes on.
+		bool failViewAlone = ui.failView.isOn && !(ui.bankView.isOn || ui.educationView.isOn || ui.choiceView.isOn
+			|| ui.eventView.isOn || ui.notificationView.isOn || ui.marketView.isOn || ui.stockView.isOn
+			|| ui.cardView.isOn || ui.bookKeeper.isOn || ui.timeView.isOn);
+		if (ui.OpenWindow() && !(actionsQueue.Count > 0 && failViewAlone)) {
 			return;
 		}
 		checkQueue = false;
@@ -209,10 +226,13 @@ public class GameManager : MonoBehaviour {
 		switch (item.type) {
 			case QueueItemType.Notification:
 				UIManager.instance.ShowNotification(item.notificationTitle, item.notificationText);
+				// The window blocks the HUD and the roll until it closes.
+				UIManager.instance.UpdateState();
 				break;
 			case QueueItemType.BookkeeperTaking:
 			case QueueItemType.BookkeeperRemoving:
 				UIManager.instance.ShowBookkeeper(item);
+				UIManager.instance.UpdateState();
 				break;
 			case QueueItemType.CloseLoan:
 				item.player.CloseLoan(item.card, item.card.duration);
@@ -245,11 +265,12 @@ public class GameManager : MonoBehaviour {
 			return;
 		}
 		SetCurrentPlayer(players[(players.IndexOf(currentPlayer) + 1) % players.Count]);
-		// Saved after the switch, so the save goes on with the player whose turn comes.
+		BeginTurn();
+		// Saved once the next player's turn has begun, as a save from the menu is, so the save
+		// goes on with that player and a load does not begin the turn again.
 		if (needForAutosave) {
 			SaveLoad.Autosave();
 		}
-		BeginTurn();
 	}
 
 	public void NotificateGlobal(string title, string text) {

@@ -229,4 +229,41 @@ public class GameManagerTests
 		Assert.Equal(GameState.Waiting, gm.state);
 		Assert.True(UIManager.instance.balanceView.isOn);
 	}
+
+	static void Play(params string[] lines)
+	{
+		foreach (string line in lines)
+			Assert.Equal(string.Empty, Runner.Execute(line));
+	}
+
+	[Fact]
+	public void WindowFromTheQueueBlocksTheHudAndTheRoll()
+	{
+		Harness.Boot();
+		Harness.NewGame(false);
+		// the loan's booking opens from the queue once the bank closes
+		Play("click BalanceView.HUD/bankButton", "wait 1", "click BankView.checkoutButton", "click BankView.Close", "wait 1");
+		Assert.True(UIManager.instance.bookKeeper.isOn);
+		Assert.Equal(UIState.Blocked, UIManager.instance.state);
+		Play("key Space");
+		Assert.Equal(GameState.Waiting, gm.state);
+		Play("call BookkeeperView.Hint");
+		Assert.Equal(UIState.Free, UIManager.instance.state);
+	}
+
+	[Fact]
+	public void LoadedSaveGoesOnAsSaved()
+	{
+		Harness.Boot();
+		Harness.NewGame(false);
+		// the only save in the list
+		SaveLoad.savedGames.Clear();
+		long money = Player.currentPlayer.money;
+		var prices = StockManager.instance.stockCards.ConvertAll(card => card.price);
+		Play("click BalanceView.HUD/menuButton", "click MenuView.saveButton", "click BalanceView.HUD/menuButton",
+			"click MenuView.LoadGame", "click LoadGameView.content/SaveItem(Clone)", "click DialogYesNo.Yes");
+		Assert.Equal(money, Player.currentPlayer.money);
+		Assert.Equal(prices, StockManager.instance.stockCards.ConvertAll(card => card.price));
+		Assert.Equal(GameState.Waiting, gm.state);
+	}
 }
