@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Utils;
@@ -11,8 +12,7 @@ public class ReportTests
 		Harness.Boot();
 		Harness.NewGame(false, true);
 		string folder = Path.Combine(Path.GetTempPath(), "game-tests", "reports-" + System.Guid.NewGuid().ToString("N"));
-		// The port of settings.json's reportUrl.
-		ReportReceiver receiver = ReportReceiver.Start(8765, folder);
+		ReportReceiver receiver = ReportReceiver.Start(new Uri(SettingsManager.reportUrl).Port, folder);
 		try {
 			IssueReporter.SendReport();
 		} finally {
@@ -23,9 +23,24 @@ public class ReportTests
 		Assert.Contains("money = " + Player.currentPlayer.money, report);
 		Assert.Contains(GameManager.instance.players[1].GetComponent<Player>().title + " (bot)", report);
 
-		// With no receiver the send fails quietly and the game goes on.
-		IssueReporter.SendReport();
-		Harness.Wait(0.5f);
-		Assert.Null(UnityEngine.Headless.lastException);
+		// With no receiver the send from the menu only logs a warning, and play goes on.
+		Harness.Wait(1);
+		Runner.Execute("key Escape");
+		Harness.Wait(1);
+		Runner.Execute("click MenuView._sendReportButton");
+		Harness.Wait(1);
+		var log = new StringWriter();
+		var error = Console.Error;
+		Console.SetError(log);
+		try {
+			Assert.Equal(string.Empty, Runner.Execute("click DialogYesNo.Yes"));
+		} finally {
+			Console.SetError(error);
+		}
+		Assert.Contains("Report not sent to " + SettingsManager.reportUrl, log.ToString());
+		Harness.Wait(1);
+		Assert.Equal(UIState.Free, UIManager.instance.state);
+		Runner.Execute("key Space");
+		Assert.Equal(GameState.Moving, GameManager.instance.state);
 	}
 }
