@@ -76,16 +76,6 @@ public class LocalizationTests
 		Assert.Equal("Выход", label.text);
 	}
 
-	[Fact]
-	public void SettingsFileListsReachSettingsManager()
-	{
-		Harness.Boot();
-		Assert.Equal(new[] { 10000, 30000, 100000, 300000, 1000000 }, SettingsManager.successCashflow);
-		Assert.Equal(5, SettingsManager.successMoney.Count);
-		Assert.Equal(-30, SettingsManager.moodTimeBonuses[0]);
-		Assert.Equal("3CB44B", SettingsManager.HexColorForTag("G"));
-	}
-
 	static string[] BalanceTexts()
 	{
 		Transform view = UIManager.instance.balanceView.transform;

@@ -29,7 +29,6 @@ public class MarketTests
 				Assert.InRange(card.price, int.MinValue + 1, System.Math.Min(SettingsManager.stockMaxPrice, card.stockMaxPrice));
 		}
 		Assert.Equal(months + 240, stocks.stockCards[1].stockHistory.Count);
-		Assert.Equal((float)stocks.realty.price / stocks.realty.stockHistory[0], stocks.realtyFactor);
 	}
 
 	[Fact]

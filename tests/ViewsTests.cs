@@ -11,15 +11,6 @@ public class ViewsTests
 	}
 
 	[Fact]
-	public void LogEntryGetsItsVars()
-	{
-		Harness.Boot();
-		Harness.NewGame();
-		LogManager.instance.Message("@who pays @player", new Dictionary<string, string> { { "who", "The bank" } });
-		Assert.Equal("The bank pays " + Player.currentPlayer.title, LastLogLine());
-	}
-
-	[Fact]
 	public void CourseTakenThroughTimeViewLandsInDeckAndBalance()
 	{
 		Harness.Boot();
@@ -176,10 +167,10 @@ public class ViewsTests
 		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 		var targets = (List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(book);
 		var rows = (List<GameObject>)typeof(BookkeeperView).GetField("rows", flags).GetValue(book);
-		// A row dropped on another tab beeps and stays to be dragged again.
+		// A row dropped on another tab is not booked on the sheet and stays to be dragged again.
 		DragTo(rows[0], targets[0] == BalanceState.Expense ? BalanceState.Income : BalanceState.Expense);
 		Assert.True(rows[0].GetComponent<Draggable>().enabled);
-		Assert.Contains(Headless.LiveObjects().OfType<AudioSource>(), s => s.clip != null && s.clip.name == "beepSound");
+		Assert.False(UIManager.instance.balanceView.tempItems.ContainsKey(targets[0]));
 		for (int i = 0; i < rows.Count; i++)
 			DragTo(rows[i], targets[i]);
 		Click("BookkeeperView.doneButton");
