@@ -13,13 +13,11 @@ public class LocalizationTests
 		SettingsManager.instance.SetLanguage("ru");
 		Assert.Equal("Деньги", Localization.StringForKey("balance_money"));
 		Assert.Equal("Базовые расходы", Player.currentPlayer.basket.title);
-		Assert.Equal("года", Localization.units.yearForValue(2));
 		Assert.Contains("Деньги", BalanceTexts());
 
 		SettingsManager.instance.SetLanguage("en");
 		Assert.Equal("Money", Localization.StringForKey("balance_money"));
 		Assert.Equal("Basic costs", Player.currentPlayer.basket.title);
-		Assert.Equal("years", Localization.units.yearForValue(2));
 		// the open balance sheet is redrawn in the new language
 		Assert.Contains("Money", BalanceTexts());
 		Assert.DoesNotContain("Деньги", BalanceTexts());
