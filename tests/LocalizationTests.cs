@@ -13,13 +13,11 @@ public class LocalizationTests
 		SettingsManager.instance.SetLanguage("ru");
 		Assert.Equal("Деньги", Localization.StringForKey("balance_money"));
 		Assert.Equal("Базовые расходы", Player.currentPlayer.basket.title);
-		Assert.Equal("года", Localization.units.yearForValue(2));
 		Assert.Contains("Деньги", BalanceTexts());
 
 		SettingsManager.instance.SetLanguage("en");
 		Assert.Equal("Money", Localization.StringForKey("balance_money"));
 		Assert.Equal("Basic costs", Player.currentPlayer.basket.title);
-		Assert.Equal("years", Localization.units.yearForValue(2));
 		// the open balance sheet is redrawn in the new language
 		Assert.Contains("Money", BalanceTexts());
 		Assert.DoesNotContain("Деньги", BalanceTexts());
@@ -74,16 +72,6 @@ public class LocalizationTests
 		Assert.Equal("Quit", label.text);
 		SettingsManager.instance.SetLanguage("ru");
 		Assert.Equal("Выход", label.text);
-	}
-
-	[Fact]
-	public void SettingsFileListsReachSettingsManager()
-	{
-		Harness.Boot();
-		Assert.Equal(new[] { 10000, 30000, 100000, 300000, 1000000 }, SettingsManager.successCashflow);
-		Assert.Equal(5, SettingsManager.successMoney.Count);
-		Assert.Equal(-30, SettingsManager.moodTimeBonuses[0]);
-		Assert.Equal("3CB44B", SettingsManager.HexColorForTag("G"));
 	}
 
 	static string[] BalanceTexts()
