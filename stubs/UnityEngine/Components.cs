@@ -164,7 +164,7 @@ namespace UnityEngine
 			return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).SelectMany(Assets).ToArray();
 		}
 
-		// The assets of one file: text, a texture and its sprite, or a sound.
+		// The assets of one file: text, a texture (the file's main asset, which Load returns) and its sprite, or a sound.
 		static Object[] Assets(string file)
 		{
 			if (cache.TryGetValue(file, out Object[] found)) return found;
@@ -176,7 +176,7 @@ namespace UnityEngine
 					byte[] png = File.ReadAllBytes(file);
 					var tex = new Texture2D { name = name };
 					if (png.Length >= 24) { tex.width = BigEndian(png, 16); tex.height = BigEndian(png, 20); }
-					assets = new Object[] { new Sprite { name = name, texture = tex }, tex };
+					assets = new Object[] { tex, new Sprite { name = name, texture = tex } };
 					break;
 				case ".wav":
 					assets = new Object[] { new AudioClip { name = name, length = WavLength(File.ReadAllBytes(file)) } };
