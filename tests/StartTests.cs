@@ -147,20 +147,22 @@ public class StartTests
 	}
 
 	[Fact]
-	public void AnalyticsRunOutsideTheEditorAndSendTheirEventsWhenTheProgramEnds()
+	public void AnalyticsSentThroughTheGameAreWrittenWhenTheProgramEndsAndNoneWhileOff()
 	{
 		Harness.Boot();
-		Headless.Reset();
-		UnityEngine.Analytics.Analytics.enabled = false;
-		int flushes = UnityEngine.Analytics.Analytics.flushes;
-		var input = Console.In;
-		Console.SetIn(new StringReader("quit\n"));
+		var (input, error, written) = (Console.In, Console.Error, new StringWriter());
+		Console.SetError(written);
+		Console.SetIn(new StringReader("call UnityAnalytics.SendEvent gameStarted players 2\nquit\n"));
 		try {
+			UnityEngine.Analytics.Analytics.enabled = false;
+			Harness.Call("UnityAnalytics.SendEvent", "offline", "players", "1");
+			Headless.Reset();
 			Program.Main();
 		} finally {
 			Console.SetIn(input);
+			Console.SetError(error);
 		}
-		Assert.True(UnityEngine.Analytics.Analytics.enabled);
-		Assert.Equal(flushes + 1, UnityEngine.Analytics.Analytics.flushes);
+		var events = written.ToString().Split('\n').Select(line => line.Trim()).Where(line => line.StartsWith("Analytics"));
+		Assert.Equal(new[] { "Analytics event gameStarted: players = 2" }, events);
 	}
 }

@@ -341,7 +341,6 @@ namespace UnityEngine
 			Input.Clear();
 			quitRequested = false;
 			lastException = null;
-			Analytics.Analytics.events.Clear();
 			PlayerPrefs.Reload();
 		}
 

@@ -269,18 +269,27 @@ namespace UnityEngine
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized }
+	public enum AnalyticsResult { Ok, AnalyticsDisabled }
 
+	// Events wait in a queue until FlushEvents sends them: here one line each on standard error.
 	public static class Analytics
 	{
-		public static bool enabled, deviceStatsEnabled;
-		public static readonly List<(string name, IDictionary<string, object> data)> events = new List<(string, IDictionary<string, object>)>();
-		public static int flushes;
-		public static void FlushEvents() { flushes++; }
+		public static bool enabled;
+		public static bool deviceStatsEnabled;
+		static readonly List<string> queued = new List<string>();
+
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
-			events.Add((customEventName, eventData));
+			if (!enabled)
+				return AnalyticsResult.AnalyticsDisabled;
+			queued.Add("Analytics event " + customEventName + ": " + string.Join(", ", eventData.Select(pair => pair.Key + " = " + pair.Value)));
 			return AnalyticsResult.Ok;
+		}
+		public static void FlushEvents()
+		{
+			foreach (string line in queued)
+				Console.Error.WriteLine(line);
+			queued.Clear();
 		}
 	}
 }
