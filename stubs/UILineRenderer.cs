@@ -2,6 +2,5 @@
 // one field; not the package's code.
 namespace UnityEngine.UI.Extensions
 {
-	public class UIPrimitiveBase : MaskableGraphic { }
-	public class UILineRenderer : UIPrimitiveBase { }
+	public class UILineRenderer : MaskableGraphic { }
 }

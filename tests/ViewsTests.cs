@@ -62,10 +62,10 @@ public class ViewsTests
 		Harness.Call("BalanceView.UpdateUIFromButton", "1");
 		// Rows in use sit in the sheet, free ones may still sit in the pool.
 		Transform pool = PoolObjects.instance.transform;
-		int rows = content.childCount + pool.childCount;
+		int rows = content.Cast<Transform>().Count() + pool.Cast<Transform>().Count();
 		int shown = content.Cast<Transform>().Count(t => t.gameObject.activeSelf);
 		Harness.Call("BalanceView.UpdateUIFromButton", "1");
-		Assert.Equal(rows, content.childCount + pool.childCount);
+		Assert.Equal(rows, content.Cast<Transform>().Count() + pool.Cast<Transform>().Count());
 		Assert.Equal(shown, content.Cast<Transform>().Count(t => t.gameObject.activeSelf));
 	}
 

@@ -35,7 +35,7 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool blocksRaycasts = true, interactable = true;
+		public bool blocksRaycasts = true;
 	}
 
 	public class Material : Object
@@ -51,7 +51,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Collider2D : Behaviour { }
@@ -100,15 +99,9 @@ namespace UnityEngine
 		public string functionName;
 	}
 
-	public class Texture2D : Object
-	{
-		public int width, height;
-	}
+	public class Texture2D : Object { }
 
-	public class Sprite : Object
-	{
-		public Texture2D texture;
-	}
+	public class Sprite : Object { }
 
 	public class TextAsset : Object
 	{
@@ -127,7 +120,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool loop;
 		public float time;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
@@ -138,8 +130,8 @@ namespace UnityEngine
 			if (!isPlaying) return;
 			time += Time.deltaTime;
 			if (time < clip.length) return;
-			if (loop) time = 0f;
-			else { isPlaying = false; time = 0f; }
+			isPlaying = false;
+			time = 0f;
 		}
 	}
 
@@ -155,7 +147,6 @@ namespace UnityEngine
 			string file = Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path));
 			return file == null ? null : Assets(file)[0];
 		}
-		public static T Load<T>(string path) where T : Object { return LoadAll(Path.GetDirectoryName(path) ?? "").OfType<T>().FirstOrDefault(a => a.name == Path.GetFileName(path)); }
 
 		public static Object[] LoadAll(string path)
 		{
@@ -173,10 +164,7 @@ namespace UnityEngine
 			switch (Path.GetExtension(file).ToLowerInvariant())
 			{
 				case ".png":
-					byte[] png = File.ReadAllBytes(file);
-					var tex = new Texture2D { name = name };
-					if (png.Length >= 24) { tex.width = BigEndian(png, 16); tex.height = BigEndian(png, 20); }
-					assets = new Object[] { tex, new Sprite { name = name, texture = tex } };
+					assets = new Object[] { new Texture2D { name = name }, new Sprite { name = name } };
 					break;
 				case ".wav":
 					assets = new Object[] { new AudioClip { name = name, length = WavLength(File.ReadAllBytes(file)) } };
@@ -187,8 +175,6 @@ namespace UnityEngine
 			}
 			return cache[file] = assets;
 		}
-
-		static int BigEndian(byte[] b, int at) { return b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]; }
 
 		// Seconds of sound: the data chunk's size over the format's bytes per second.
 		static float WavLength(byte[] wav)

@@ -17,8 +17,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public Vector2 position, delta;
-		public GameObject pointerDrag, pointerEnter;
+		public Vector2 position;
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 

@@ -14,11 +14,8 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return Headless.FrameTime; } }
-		public static float unscaledDeltaTime { get { return Headless.FrameTime; } }
-		public static float fixedDeltaTime { get { return Headless.FrameTime; } }
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
-		public static float timeScale = 1f;
 	}
 
 	public class YieldInstruction { }
@@ -30,7 +27,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction

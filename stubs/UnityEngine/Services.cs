@@ -79,21 +79,10 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int i) ? i : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-		}
-		public static string GetString(string key, string defaultValue = "")
-		{
-			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
 	}
 
@@ -181,8 +170,6 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
-		public override string ToString() { return width + " x " + height; }
 	}
 
 	public static class Screen
@@ -192,13 +179,13 @@ namespace UnityEngine
 		public static int height { get { return PlayerPrefs.GetInt("Screen height", 1080); } }
 		public static bool fullScreen { get { return PlayerPrefs.GetInt("Screen fullscreen", 1) == 1; } set { PlayerPrefs.SetInt("Screen fullscreen", value ? 1 : 0); } }
 		public static float dpi { get { return 96f; } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static Resolution[] resolutions
 		{
 			get
 			{
 				return new[] { (1280, 720), (1366, 768), (1600, 900), (1920, 1080) }
-					.Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
+					.Select(r => new Resolution { width = r.Item1, height = r.Item2 }).ToArray();
 			}
 		}
 		public static void SetResolution(int w, int h, bool full)
@@ -211,8 +198,7 @@ namespace UnityEngine
 
 	public static class Cursor
 	{
-		public static Texture2D current;
-		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { current = texture; }
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 	}
 
 	public static class SystemInfo
@@ -231,7 +217,6 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { keysNext.Add(key); }
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
-		public static void PressMouseButton(int button) { downNext.Add(button); }
 		// Down the next frame, then held until released; up the frame after the release.
 		public static void HoldMouseButton(int button) { downNext.Add(button); held.Add(button); }
 		public static void ReleaseMouseButton(int button) { if (held.Remove(button)) upNext.Add(button); }

@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 	{
 		internal List<Delegate> listeners = new List<Delegate>();
 
-		public void RemoveAllListeners() { listeners.Clear(); }
-
 		// Listeners added at run time are not copied: an instantiated object gets an empty event.
 		internal UnityEventBase Fresh() { return (UnityEventBase)Activator.CreateInstance(GetType(), true); }
 	}
@@ -26,7 +24,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}
 
@@ -34,7 +31,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
 	}
 }
@@ -54,7 +50,6 @@ namespace UnityEngine.UI
 	{
 		public string text = "";
 		public FontStyle fontStyle;
-		public int fontSize = 14;
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -63,24 +58,23 @@ namespace UnityEngine.UI
 		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite;
 		public Type type;
-		public float fillAmount = 1f;
 	}
 
 	[Serializable]
 	public struct ColorBlock
 	{
-		public Color normalColor, highlightedColor, pressedColor, disabledColor;
+		public Color normalColor, pressedColor;
 	}
 	[Serializable]
 	public struct SpriteState
 	{
-		public Sprite highlightedSprite, pressedSprite, disabledSprite;
+		public Sprite pressedSprite, disabledSprite;
 	}
 
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
-		public ColorBlock colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.white };
+		public ColorBlock colors = new ColorBlock { normalColor = Color.white, pressedColor = Color.white };
 		public SpriteState spriteState;
 	}
 
@@ -126,9 +120,7 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
 		public int characterLimit;
 		[SerializeField] string m_Text = "";
 		public string text
@@ -151,7 +143,6 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			public string text;
-			public Sprite image;
 			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
 		}
