@@ -187,7 +187,7 @@ namespace UnityEngine
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("StartCoroutine on " + owner.name + ": the object is not active, so the routine does not run");
 				return null;
 			}
 			Coroutine co = new Coroutine(owner, routine);

@@ -36,31 +36,32 @@ namespace UnityEngine
 		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
 		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Vector3 v && this == v; }
-		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
+		public override int GetHashCode() { return HashCode.Combine(x, y, z); }
 		static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Angle(Vector3 from, Vector3 to)
 		{
+			// A vector of no length has no direction: the angle is taken as none.
 			float d = from.magnitude * to.magnitude;
-			return d < 1e-15f ? 0f : (float)(Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * 180.0 / Math.PI);
+			return d == 0f ? 0f : (float)(Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * 180.0 / Math.PI);
 		}
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp(t, 0f, 1f); return a + t * (b - a); }
-		// A critically damped spring towards the target, as the engine's smoothing does.
+		// Each frame covers the share of the way left that an exponential approach over smoothTime gives,
+		// at most maxSpeed per second, so it slows down near the target and never passes it.
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
 		{
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime, dt = Time.deltaTime;
-			float x = omega * dt;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			Vector3 change = current - target;
-			float maxChange = maxSpeed * smoothTime;
-			if (change.magnitude > maxChange) change = change / change.magnitude * maxChange;
-			Vector3 goal = current - change;
-			Vector3 temp = (currentVelocity + omega * change) * dt;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			Vector3 output = goal + (change + temp) * exp;
-			if (Dot(target - current, output - target) > 0f) { output = target; currentVelocity = (output - target) / dt; }
-			return output;
+			float dt = Time.deltaTime;
+			Vector3 way = target - current;
+			float distance = way.magnitude;
+			if (distance == 0f || dt <= 0f)
+			{
+				currentVelocity = zero;
+				return target;
+			}
+			float step = distance * (1f - (float)Math.Exp(-dt / Math.Max(smoothTime, dt)));
+			step = Math.Min(step, maxSpeed * dt);
+			currentVelocity = way / distance * (step / dt);
+			return current + currentVelocity * dt;
 		}
 		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}

@@ -88,11 +88,11 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] bool m_IsOn;
+		[SerializeField] bool on;
 		public bool isOn
 		{
-			get { return m_IsOn; }
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+			get { return on; }
+			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
 		}
 	}
 
@@ -100,18 +100,18 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		public SliderEvent onValueChanged = new SliderEvent();
-		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
+		[SerializeField] float low, high = 1f, current;
 		public bool wholeNumbers;
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
+		public float minValue { get { return low; } set { low = value; this.value = current; } }
+		public float maxValue { get { return high; } set { high = value; this.value = current; } }
 		public float value
 		{
-			get { return m_Value; }
+			get { return current; }
 			set
 			{
-				float v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, m_MinValue, m_MaxValue);
-				if (v == m_Value) return;
-				m_Value = v;
+				float v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, low, high);
+				if (v == current) return;
+				current = v;
 				onValueChanged.Invoke(v);
 			}
 		}
@@ -122,16 +122,16 @@ namespace UnityEngine.UI
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public int characterLimit;
-		[SerializeField] string m_Text = "";
+		[SerializeField] string content = "";
 		public string text
 		{
-			get { return m_Text; }
+			get { return content; }
 			set
 			{
 				string v = value ?? "";
 				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-				if (v == m_Text) return;
-				m_Text = v;
+				if (v == content) return;
+				content = v;
 				onValueChanged.Invoke(v);
 			}
 		}
@@ -149,37 +149,37 @@ namespace UnityEngine.UI
 		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 		public DropdownEvent onValueChanged = new DropdownEvent();
 		public List<OptionData> options = new List<OptionData>();
-		[SerializeField] Text m_CaptionText;
-		[SerializeField] int m_Value;
+		[SerializeField] Text caption;
+		[SerializeField] int current;
 
 		// The label showing the chosen option; a child of its own when the scene gave none.
 		public Text captionText
 		{
 			get
 			{
-				if (m_CaptionText == null)
+				if (caption == null)
 				{
 					var go = new GameObject("Label");
 					go.transform.SetParent(transform, false);
-					m_CaptionText = go.AddComponent<Text>();
+					caption = go.AddComponent<Text>();
 				}
-				return m_CaptionText;
+				return caption;
 			}
-			set { m_CaptionText = value; }
+			set { caption = value; }
 		}
 		public int value
 		{
-			get { return m_Value; }
+			get { return current; }
 			set
 			{
 				int v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1));
-				if (v == m_Value) return;
-				m_Value = v;
+				if (v == current) return;
+				current = v;
 				RefreshShownValue();
 				onValueChanged.Invoke(v);
 			}
 		}
-		public void RefreshShownValue() { if (m_Value < options.Count) captionText.text = options[m_Value].text; }
+		public void RefreshShownValue() { if (current < options.Count) captionText.text = options[current].text; }
 	}
 
 	public class ScrollRect : UIBehaviour { }
