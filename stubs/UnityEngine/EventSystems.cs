@@ -28,8 +28,6 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		// Set by the runner when the pointer is over some UI object.
-		public static bool pointerOverUI;
 		public GameObject currentSelectedGameObject;
 
 		public static EventSystem current
@@ -37,7 +35,13 @@ namespace UnityEngine.EventSystems
 			get { return FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>(); }
 		}
 
-		public bool IsPointerOverGameObject(int pointerId) { return pointerOverUI; }
+		// The mouse is the only pointer: it is over the UI when some graphic there takes the raycast.
+		public bool IsPointerOverGameObject(int pointerId)
+		{
+			var hits = new List<RaycastResult>();
+			RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, hits);
+			return hits.Count > 0;
+		}
 
 		// Every live graphic whose rectangle holds the point and whose groups block raycasts, topmost
 		// (last in tree order) first.

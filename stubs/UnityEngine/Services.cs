@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -36,7 +37,19 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isEditor { get { return false; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		// The language of the machine's user interface.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+				{
+					case "en": return SystemLanguage.English;
+					case "ru": return SystemLanguage.Russian;
+					default: return SystemLanguage.Unknown;
+				}
+			}
+		}
 		public static int targetFrameRate = -1;
 		public static string persistentDataPath
 		{
