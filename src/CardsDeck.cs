@@ -68,8 +68,6 @@ public class CardsDeck : MonoBehaviour {
 				MethodInfo setDict = type.GetMethod("Set" + char.ToUpper(key[0]) + key.Substring(1) + "Dict");
 				if (setDict != null) {
 					setDict.Invoke(target, new object[] { json.list[i].ToDictionary() });
-				} else {
-					Debug.LogWarning(type.Name + ": unknown key '" + key + "'");
 				}
 			}
 		}

@@ -79,12 +79,12 @@ public static class Localization
 	}
 
 	/// <summary>
-	/// Shows the current language on the scene's "#key" labels (the given ones, or every active Text when null)
-	/// and, during a game, redraws the open views.
+	/// Shows the current language on the scene's "#key" labels (found among the active Texts; the callers
+	/// give no list) and, during a game, redraws the open views.
 	/// </summary>
 	public static void UpdateLanguageForAllItems(IEnumerable<Text> items = null)
 	{
-		foreach (Text text in items ?? Object.FindObjectsOfType<Text>())
+		foreach (Text text in Object.FindObjectsOfType<Text>())
 		{
 			if (!labels.ContainsKey(text) && text.text != null && text.text.Length > 1 && text.text[0] == '#')
 				labels[text] = text.text.Substring(1);

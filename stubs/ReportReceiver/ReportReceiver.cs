@@ -51,11 +51,11 @@ public class ReportReceiver {
     }
 
     /// <summary>
-    /// dotnet run --project stubs/ReportReceiver [port] [folder]; stops at Enter or end of input.
+    /// dotnet run --project stubs/ReportReceiver -- port folder; stops at Enter or end of input.
     /// </summary>
     public static void Main(string[] args) {
-        int port = args.Length > 0 ? int.Parse(args[0]) : 8765;
-        string folder = args.Length > 1 ? args[1] : "reports";
+        int port = int.Parse(args[0]);
+        string folder = args[1];
         ReportReceiver receiver = Start(port, folder);
         Console.WriteLine("Receiving reports on http://127.0.0.1:" + port + "/, storing them in " + Path.GetFullPath(folder));
         Console.ReadLine();
