@@ -53,7 +53,6 @@ public static class GameScene
 		Canvas(element, game);
 	}
 
-	// ---- the board and the token ----
 
 	/// <summary>
 	/// 96 cells round a 30 x 20 rectangle, 8 a month: the month card first, then a fixed pattern
@@ -110,7 +109,6 @@ public static class GameScene
 		return Asset(token);
 	}
 
-	// ---- the canvas, the HUD and the windows ----
 
 	static void Canvas(GameObject element, GameManager game)
 	{
@@ -406,7 +404,6 @@ public static class GameScene
 		Btn(market, "Close", market.Hide, "#ui_close");
 	}
 
-	// ---- prefabs ----
 
 	/// <summary>
 	/// The pooled rows of the balance sheet; returns the element row, which the character screen
@@ -464,7 +461,6 @@ public static class GameScene
 		return graph;
 	}
 
-	// ---- helpers ----
 
 	/// <summary>
 	/// A window: its own object under the canvas with CanvasGroup, FadeInOut, Window and the view,

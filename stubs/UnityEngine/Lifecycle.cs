@@ -38,7 +38,11 @@ namespace UnityEngine
 		int yieldFrame;
 		float resumeAt;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			this.owner = owner;
+			stack.Push(routine);
+		}
 
 		internal bool Ready
 		{
@@ -60,10 +64,23 @@ namespace UnityEngine
 				IEnumerator top = stack.Peek();
 				bool moved;
 				try { moved = top.MoveNext(); }
-				catch (Exception e) { Headless.Report(e); done = true; return; }
-				if (!moved) { stack.Pop(); continue; }
+				catch (Exception e)
+				{
+					Headless.Report(e);
+					done = true;
+					return;
+				}
+				if (!moved)
+				{
+					stack.Pop();
+					continue;
+				}
 				object y = top.Current;
-				if (y is IEnumerator nested) { stack.Push(nested); continue; }
+				if (y is IEnumerator nested)
+				{
+					stack.Push(nested);
+					continue;
+				}
 				waitOn = y;
 				yieldFrame = Time.frameCount;
 				if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
@@ -102,7 +119,7 @@ namespace UnityEngine
 		static GameObject GameObjectOf(Object o) { return o as GameObject ?? ((Component)o).gameObject; }
 		internal static bool ActiveLive(Object o) { return GameObjectOf(o).activeInHierarchy; }
 
-		// ---- lifecycle messages, found by reflection and cached per type
+		// Lifecycle messages, found by reflection and cached per type.
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static MethodInfo Method(Type t, string name)
 		{
@@ -131,10 +148,22 @@ namespace UnityEngine
 		{
 			if (building || c.dead || c.gameObject.inAsset) return;
 			bool active = c.gameObject.activeInHierarchy;
-			if (active && !c.awoken) { c.awoken = true; Send(c, "Awake"); }
+			if (active && !c.awoken)
+			{
+				c.awoken = true;
+				Send(c, "Awake");
+			}
 			bool on = c.gameObject.activeInHierarchy && Wanted(c) && !c.dead;
-			if (on && !c.enabledCalled) { c.enabledCalled = true; Send(c, "OnEnable"); }
-			else if (!on && c.enabledCalled) { c.enabledCalled = false; Send(c, "OnDisable"); }
+			if (on && !c.enabledCalled)
+			{
+				c.enabledCalled = true;
+				Send(c, "OnEnable");
+			}
+			else if (!on && c.enabledCalled)
+			{
+				c.enabledCalled = false;
+				Send(c, "OnDisable");
+			}
 			if (!c.gameObject.activeInHierarchy) StopCoroutines(c);
 		}
 		internal static void Refresh(GameObject go)
@@ -144,7 +173,6 @@ namespace UnityEngine
 			foreach (Transform t in go.transform.children.ToArray()) Refresh(t.gameObject);
 		}
 
-		// ---- destroying
 		internal static void MarkDestroy(Object o)
 		{
 			if (ReferenceEquals(o, null) || o.dead || o.pendingDestroy) return;
@@ -163,7 +191,11 @@ namespace UnityEngine
 				return;
 			}
 			Component comp = (Component)o;
-			if (comp.enabledCalled) { comp.enabledCalled = false; Send(comp, "OnDisable"); }
+			if (comp.enabledCalled)
+			{
+				comp.enabledCalled = false;
+				Send(comp, "OnDisable");
+			}
 			if (comp.awoken) Send(comp, "OnDestroy");
 			StopCoroutines(comp);
 			CancelInvokes(comp);
@@ -182,7 +214,6 @@ namespace UnityEngine
 			loopers.RemoveAll(o => o.dead);
 		}
 
-		// ---- coroutines and Invoke
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.activeInHierarchy)
@@ -202,7 +233,6 @@ namespace UnityEngine
 		internal static void AddInvoke(MonoBehaviour owner, string method, float delay) { invokes.Add((owner, method, Time.time + delay)); }
 		internal static void CancelInvokes(Component owner) { invokes.RemoveAll(i => i.owner == (object)owner); }
 
-		// ---- the frame
 		public static void Frame()
 		{
 			Time.frameCount++;
@@ -212,7 +242,12 @@ namespace UnityEngine
 			{
 				Component[] toStart = loopers.Where(c => !c.started && c.enabledCalled && !c.dead && !c.gameObject.inAsset).ToArray();
 				if (toStart.Length == 0) break;
-				foreach (Component c in toStart) if (!c.started && c.enabledCalled) { c.started = true; Send(c, "Start"); }
+				foreach (Component c in toStart)
+					if (!c.started && c.enabledCalled)
+					{
+						c.started = true;
+						Send(c, "Start");
+					}
 			}
 			Broadcast("FixedUpdate");
 			MouseEvents();
@@ -290,7 +325,11 @@ namespace UnityEngine
 					(dragTarget as IDragHandler)?.OnDrag(data);
 				}
 			}
-			catch (Exception e) { dragTarget = null; Report(e); }
+			catch (Exception e)
+			{
+				dragTarget = null;
+				Report(e);
+			}
 			return true;
 		}
 		static GameObject ColliderUnderMouse()
@@ -348,7 +387,6 @@ namespace UnityEngine
 			quitRequested = true;
 		}
 
-		// ---- scenes
 		static void LoadPendingScene()
 		{
 			string name = pendingScene;

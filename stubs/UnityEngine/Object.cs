@@ -20,7 +20,8 @@ namespace UnityEngine
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.dead; }
 		public static bool operator ==(Object a, Object b)
 		{
-			bool an = IsNull(a), bn = IsNull(b);
+			bool an = IsNull(a);
+			bool bn = IsNull(b);
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
@@ -138,7 +139,9 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		// lifecycle bookkeeping
-		[NonSerialized] internal bool awoken, enabledCalled, started;
+		[NonSerialized] internal bool awoken;
+		[NonSerialized] internal bool enabledCalled;
+		[NonSerialized] internal bool started;
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
@@ -152,7 +155,12 @@ namespace UnityEngine
 		public bool enabled
 		{
 			get { return enabledFlag; }
-			set { if (enabledFlag == value) return; enabledFlag = value; Headless.UpdateState(this); }
+			set
+			{
+				if (enabledFlag == value) return;
+				enabledFlag = value;
+				Headless.UpdateState(this);
+			}
 		}
 		public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy && !dead; } }
 	}
@@ -173,7 +181,11 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public abstract class PropertyAttribute : Attribute { }
-	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public class HeaderAttribute : PropertyAttribute
+	{
+		public readonly string header;
+		public HeaderAttribute(string header) { this.header = header; }
+	}
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public class RequireComponent : Attribute
 	{
@@ -181,5 +193,10 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent) { requiredType = requiredComponent; }
 	}
 	[AttributeUsage(AttributeTargets.Class)]
-	public class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+	public class CreateAssetMenuAttribute : Attribute
+	{
+		public string menuName { get; set; }
+		public string fileName { get; set; }
+		public int order { get; set; }
+	}
 }

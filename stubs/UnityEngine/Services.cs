@@ -87,7 +87,11 @@ namespace UnityEngine
 				? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(System.IO.File.ReadAllText(File))
 				: new Dictionary<string, JsonElement>();
 		}
-		static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
+		static void Set(string key, object value)
+		{
+			Values[key] = JsonSerializer.SerializeToElement(value);
+			Save();
+		}
 		public static void Save() { System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values)); }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
@@ -127,13 +131,29 @@ namespace UnityEngine
 		{
 			switch (v)
 			{
-				case null: w.WriteNullValue(); break;
-				case string s: w.WriteStringValue(s); break;
-				case bool b: w.WriteBooleanValue(b); break;
-				case Enum e: w.WriteNumberValue(Convert.ToInt64(e)); break;
-				case float f: w.WriteNumberValue(f); break;
-				case double d: w.WriteNumberValue(d); break;
-				case Object o: w.WriteStartObject(); w.WriteNumber("instanceID", 0); w.WriteEndObject(); break;
+				case null:
+					w.WriteNullValue();
+					break;
+				case string s:
+					w.WriteStringValue(s);
+					break;
+				case bool b:
+					w.WriteBooleanValue(b);
+					break;
+				case Enum e:
+					w.WriteNumberValue(Convert.ToInt64(e));
+					break;
+				case float f:
+					w.WriteNumberValue(f);
+					break;
+				case double d:
+					w.WriteNumberValue(d);
+					break;
+				case Object o:
+					w.WriteStartObject();
+					w.WriteNumber("instanceID", 0);
+					w.WriteEndObject();
+					break;
 				case IList list:
 					w.WriteStartArray();
 					foreach (object item in list) WriteValue(w, item, depth);
@@ -222,8 +242,12 @@ namespace UnityEngine
 	// Keys and mouse buttons pressed through the Headless hooks last for one frame.
 	public static class Input
 	{
-		static HashSet<KeyCode> keysNext = new HashSet<KeyCode>(), keysNow = new HashSet<KeyCode>();
-		static HashSet<int> downNext = new HashSet<int>(), downNow = new HashSet<int>(), upNext = new HashSet<int>(), upNow = new HashSet<int>();
+		static HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
+		static HashSet<KeyCode> keysNow = new HashSet<KeyCode>();
+		static HashSet<int> downNext = new HashSet<int>();
+		static HashSet<int> downNow = new HashSet<int>();
+		static HashSet<int> upNext = new HashSet<int>();
+		static HashSet<int> upNow = new HashSet<int>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount { get { return 0; } }
@@ -231,7 +255,11 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { keysNext.Add(key); }
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
 		// Down the next frame, then held until released; up the frame after the release.
-		public static void HoldMouseButton(int button) { downNext.Add(button); held.Add(button); }
+		public static void HoldMouseButton(int button)
+		{
+			downNext.Add(button);
+			held.Add(button);
+		}
 		public static void ReleaseMouseButton(int button) { if (held.Remove(button)) upNext.Add(button); }
 		static HashSet<int> held = new HashSet<int>();
 
@@ -246,7 +274,13 @@ namespace UnityEngine
 		}
 		internal static void Clear()
 		{
-			keysNext.Clear(); keysNow.Clear(); downNext.Clear(); downNow.Clear(); upNext.Clear(); upNow.Clear(); held.Clear();
+			keysNext.Clear();
+			keysNow.Clear();
+			downNext.Clear();
+			downNow.Clear();
+			upNext.Clear();
+			upNow.Clear();
+			held.Clear();
 			mousePosition = Vector3.zero;
 		}
 
