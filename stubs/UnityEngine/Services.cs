@@ -131,24 +131,12 @@ namespace UnityEngine
 		{
 			switch (v)
 			{
-				case null:
-					w.WriteNullValue();
-					break;
-				case string s:
-					w.WriteStringValue(s);
-					break;
-				case bool b:
-					w.WriteBooleanValue(b);
-					break;
-				case Enum e:
-					w.WriteNumberValue(Convert.ToInt64(e));
-					break;
-				case float f:
-					w.WriteNumberValue(f);
-					break;
-				case double d:
-					w.WriteNumberValue(d);
-					break;
+				case null: w.WriteNullValue(); break;
+				case string s: w.WriteStringValue(s); break;
+				case bool b: w.WriteBooleanValue(b); break;
+				case Enum e: w.WriteNumberValue(Convert.ToInt64(e)); break;
+				case float f: w.WriteNumberValue(f); break;
+				case double d: w.WriteNumberValue(d); break;
 				case Object o:
 					w.WriteStartObject();
 					w.WriteNumber("instanceID", 0);
@@ -244,16 +232,18 @@ namespace UnityEngine
 	{
 		static HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
 		static HashSet<KeyCode> keysNow = new HashSet<KeyCode>();
-		static HashSet<int> downNext = new HashSet<int>();
-		static HashSet<int> downNow = new HashSet<int>();
-		static HashSet<int> upNext = new HashSet<int>();
-		static HashSet<int> upNow = new HashSet<int>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount { get { return 0; } }
 
 		public static void PressKey(KeyCode key) { keysNext.Add(key); }
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
+
+		static HashSet<int> downNext = new HashSet<int>();
+		static HashSet<int> downNow = new HashSet<int>();
+		static HashSet<int> upNext = new HashSet<int>();
+		static HashSet<int> upNow = new HashSet<int>();
+		static HashSet<int> held = new HashSet<int>();
 		// Down the next frame, then held until released; up the frame after the release.
 		public static void HoldMouseButton(int button)
 		{
@@ -261,7 +251,6 @@ namespace UnityEngine
 			held.Add(button);
 		}
 		public static void ReleaseMouseButton(int button) { if (held.Remove(button)) upNext.Add(button); }
-		static HashSet<int> held = new HashSet<int>();
 
 		internal static void NextFrame()
 		{
