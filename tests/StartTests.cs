@@ -147,22 +147,18 @@ public class StartTests
 	}
 
 	[Fact]
-	public void AnalyticsSentThroughTheGameAreWrittenWhenTheProgramEndsAndNoneWhileOff()
+	public void AnalyticsAreWrittenWhenTheProgramEndsAndNoneWhileOff()
 	{
 		Harness.Boot();
 		var (input, error, written) = (Console.In, Console.Error, new StringWriter());
 		Console.SetError(written);
-		Console.SetIn(new StringReader("call UnityAnalytics.SendEvent gameStarted players 2\nquit\n"));
-		try {
-			UnityEngine.Analytics.Analytics.enabled = false;
-			Harness.Call("UnityAnalytics.SendEvent", "offline", "players", "1");
-			Headless.Reset();
-			Program.Main();
-		} finally {
-			Console.SetIn(input);
-			Console.SetError(error);
-		}
-		var events = written.ToString().Split('\n').Select(line => line.Trim()).Where(line => line.StartsWith("Analytics"));
-		Assert.Equal(new[] { "Analytics event gameStarted: players = 2" }, events);
+		Console.SetIn(new StringReader("call UnityAnalytics.SendEvent on players 2\nquit\n"));
+		UnityEngine.Analytics.Analytics.enabled = false;
+		Harness.Call("UnityAnalytics.SendEvent", "off", "players", "1");
+		Headless.Reset();
+		Program.Main();
+		Console.SetIn(input);
+		Console.SetError(error);
+		Assert.Equal("Analytics event on: players = 2", Assert.Single(written.ToString().Split('\n'), l => l.StartsWith("Analytics")).Trim());
 	}
 }
