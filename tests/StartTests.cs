@@ -147,20 +147,18 @@ public class StartTests
 	}
 
 	[Fact]
-	public void AnalyticsRunOutsideTheEditorAndSendTheirEventsWhenTheProgramEnds()
+	public void AnalyticsAreWrittenWhenTheProgramEndsAndNoneWhileOff()
 	{
 		Harness.Boot();
-		Headless.Reset();
+		var (input, error, written) = (Console.In, Console.Error, new StringWriter());
+		Console.SetError(written);
+		Console.SetIn(new StringReader("call UnityAnalytics.SendEvent on players 2\nquit\n"));
 		UnityEngine.Analytics.Analytics.enabled = false;
-		int flushes = UnityEngine.Analytics.Analytics.flushes;
-		var input = Console.In;
-		Console.SetIn(new StringReader("quit\n"));
-		try {
-			Program.Main();
-		} finally {
-			Console.SetIn(input);
-		}
-		Assert.True(UnityEngine.Analytics.Analytics.enabled);
-		Assert.Equal(flushes + 1, UnityEngine.Analytics.Analytics.flushes);
+		Harness.Call("UnityAnalytics.SendEvent", "off", "players", "1");
+		Headless.Reset();
+		Program.Main();
+		Console.SetIn(input);
+		Console.SetError(error);
+		Assert.Equal("Analytics event on: players = 2", Assert.Single(written.ToString().Split('\n'), l => l.StartsWith("Analytics")).Trim());
 	}
 }

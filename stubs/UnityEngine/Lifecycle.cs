@@ -14,11 +14,8 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return Headless.FrameTime; } }
-		public static float unscaledDeltaTime { get { return Headless.FrameTime; } }
-		public static float fixedDeltaTime { get { return Headless.FrameTime; } }
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
-		public static float timeScale = 1f;
 	}
 
 	public class YieldInstruction { }
@@ -30,7 +27,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -42,7 +38,11 @@ namespace UnityEngine
 		int yieldFrame;
 		float resumeAt;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			this.owner = owner;
+			stack.Push(routine);
+		}
 
 		internal bool Ready
 		{
@@ -64,10 +64,23 @@ namespace UnityEngine
 				IEnumerator top = stack.Peek();
 				bool moved;
 				try { moved = top.MoveNext(); }
-				catch (Exception e) { Headless.Report(e); done = true; return; }
-				if (!moved) { stack.Pop(); continue; }
+				catch (Exception e)
+				{
+					Headless.Report(e);
+					done = true;
+					return;
+				}
+				if (!moved)
+				{
+					stack.Pop();
+					continue;
+				}
 				object y = top.Current;
-				if (y is IEnumerator nested) { stack.Push(nested); continue; }
+				if (y is IEnumerator nested)
+				{
+					stack.Push(nested);
+					continue;
+				}
 				waitOn = y;
 				yieldFrame = Time.frameCount;
 				if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
@@ -106,7 +119,7 @@ namespace UnityEngine
 		static GameObject GameObjectOf(Object o) { return o as GameObject ?? ((Component)o).gameObject; }
 		internal static bool ActiveLive(Object o) { return GameObjectOf(o).activeInHierarchy; }
 
-		// ---- lifecycle messages, found by reflection and cached per type
+		// Lifecycle messages, found by reflection and cached per type.
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static MethodInfo Method(Type t, string name)
 		{
@@ -135,10 +148,22 @@ namespace UnityEngine
 		{
 			if (building || c.dead || c.gameObject.inAsset) return;
 			bool active = c.gameObject.activeInHierarchy;
-			if (active && !c.awoken) { c.awoken = true; Send(c, "Awake"); }
+			if (active && !c.awoken)
+			{
+				c.awoken = true;
+				Send(c, "Awake");
+			}
 			bool on = c.gameObject.activeInHierarchy && Wanted(c) && !c.dead;
-			if (on && !c.enabledCalled) { c.enabledCalled = true; Send(c, "OnEnable"); }
-			else if (!on && c.enabledCalled) { c.enabledCalled = false; Send(c, "OnDisable"); }
+			if (on && !c.enabledCalled)
+			{
+				c.enabledCalled = true;
+				Send(c, "OnEnable");
+			}
+			else if (!on && c.enabledCalled)
+			{
+				c.enabledCalled = false;
+				Send(c, "OnDisable");
+			}
 			if (!c.gameObject.activeInHierarchy) StopCoroutines(c);
 		}
 		internal static void Refresh(GameObject go)
@@ -148,7 +173,6 @@ namespace UnityEngine
 			foreach (Transform t in go.transform.children.ToArray()) Refresh(t.gameObject);
 		}
 
-		// ---- destroying
 		internal static void MarkDestroy(Object o)
 		{
 			if (ReferenceEquals(o, null) || o.dead || o.pendingDestroy) return;
@@ -167,7 +191,11 @@ namespace UnityEngine
 				return;
 			}
 			Component comp = (Component)o;
-			if (comp.enabledCalled) { comp.enabledCalled = false; Send(comp, "OnDisable"); }
+			if (comp.enabledCalled)
+			{
+				comp.enabledCalled = false;
+				Send(comp, "OnDisable");
+			}
 			if (comp.awoken) Send(comp, "OnDestroy");
 			StopCoroutines(comp);
 			CancelInvokes(comp);
@@ -186,12 +214,11 @@ namespace UnityEngine
 			loopers.RemoveAll(o => o.dead);
 		}
 
-		// ---- coroutines and Invoke
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("StartCoroutine on " + owner.name + ": the object is not active, so the routine does not run");
 				return null;
 			}
 			Coroutine co = new Coroutine(owner, routine);
@@ -206,7 +233,6 @@ namespace UnityEngine
 		internal static void AddInvoke(MonoBehaviour owner, string method, float delay) { invokes.Add((owner, method, Time.time + delay)); }
 		internal static void CancelInvokes(Component owner) { invokes.RemoveAll(i => i.owner == (object)owner); }
 
-		// ---- the frame
 		public static void Frame()
 		{
 			Time.frameCount++;
@@ -216,7 +242,12 @@ namespace UnityEngine
 			{
 				Component[] toStart = loopers.Where(c => !c.started && c.enabledCalled && !c.dead && !c.gameObject.inAsset).ToArray();
 				if (toStart.Length == 0) break;
-				foreach (Component c in toStart) if (!c.started && c.enabledCalled) { c.started = true; Send(c, "Start"); }
+				foreach (Component c in toStart)
+					if (!c.started && c.enabledCalled)
+					{
+						c.started = true;
+						Send(c, "Start");
+					}
 			}
 			Broadcast("FixedUpdate");
 			MouseEvents();
@@ -294,7 +325,11 @@ namespace UnityEngine
 					(dragTarget as IDragHandler)?.OnDrag(data);
 				}
 			}
-			catch (Exception e) { dragTarget = null; Report(e); }
+			catch (Exception e)
+			{
+				dragTarget = null;
+				Report(e);
+			}
 			return true;
 		}
 		static GameObject ColliderUnderMouse()
@@ -341,7 +376,6 @@ namespace UnityEngine
 			Input.Clear();
 			quitRequested = false;
 			lastException = null;
-			Analytics.Analytics.events.Clear();
 			PlayerPrefs.Reload();
 		}
 
@@ -353,7 +387,6 @@ namespace UnityEngine
 			quitRequested = true;
 		}
 
-		// ---- scenes
 		static void LoadPendingScene()
 		{
 			string name = pendingScene;

@@ -20,7 +20,8 @@ namespace UnityEngine
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.dead; }
 		public static bool operator ==(Object a, Object b)
 		{
-			bool an = IsNull(a), bn = IsNull(b);
+			bool an = IsNull(a);
+			bool bn = IsNull(b);
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
@@ -93,8 +94,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type need in new[] { rc.m_Type0, rc.m_Type1 })
-					if (need != null && GetComponent(need) == null) AddComponent(need);
+				if (GetComponent(rc.requiredType) == null) AddComponent(rc.requiredType);
 			if (typeof(Transform).IsAssignableFrom(type))
 			{
 				if (type == typeof(RectTransform) && !(transform is RectTransform)) transform.ReplaceBy(new RectTransform());
@@ -139,7 +139,9 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		// lifecycle bookkeeping
-		[NonSerialized] internal bool awoken, enabledCalled, started;
+		[NonSerialized] internal bool awoken;
+		[NonSerialized] internal bool enabledCalled;
+		[NonSerialized] internal bool started;
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
@@ -153,7 +155,12 @@ namespace UnityEngine
 		public bool enabled
 		{
 			get { return enabledFlag; }
-			set { if (enabledFlag == value) return; enabledFlag = value; Headless.UpdateState(this); }
+			set
+			{
+				if (enabledFlag == value) return;
+				enabledFlag = value;
+				Headless.UpdateState(this);
+			}
 		}
 		public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy && !dead; } }
 	}
@@ -161,7 +168,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Headless.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Headless.StopCoroutines(this); }
 		public void Invoke(string methodName, float time) { Headless.AddInvoke(this, methodName, time); }
 		public void CancelInvoke() { Headless.CancelInvokes(this); }
 	}
@@ -175,17 +181,22 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public abstract class PropertyAttribute : Attribute { }
-	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	public class TextAreaAttribute : PropertyAttribute { }
+	public class HeaderAttribute : PropertyAttribute
+	{
+		public readonly string header;
+		public HeaderAttribute(string header) { this.header = header; }
+	}
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public readonly Type requiredType;
+		public RequireComponent(Type requiredComponent) { requiredType = requiredComponent; }
 	}
 	[AttributeUsage(AttributeTargets.Class)]
-	public class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+	public class CreateAssetMenuAttribute : Attribute
+	{
+		public string menuName { get; set; }
+		public string fileName { get; set; }
+		public int order { get; set; }
+	}
 }

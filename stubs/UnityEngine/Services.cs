@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -36,7 +37,19 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isEditor { get { return false; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		// The language of the machine's user interface.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+				{
+					case "en": return SystemLanguage.English;
+					case "ru": return SystemLanguage.Russian;
+					default: return SystemLanguage.Unknown;
+				}
+			}
+		}
 		public static int targetFrameRate = -1;
 		public static string persistentDataPath
 		{
@@ -74,26 +87,19 @@ namespace UnityEngine
 				? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(System.IO.File.ReadAllText(File))
 				: new Dictionary<string, JsonElement>();
 		}
-		static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
+		static void Set(string key, object value)
+		{
+			Values[key] = JsonSerializer.SerializeToElement(value);
+			Save();
+		}
 		public static void Save() { System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values)); }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int i) ? i : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-		}
-		public static string GetString(string key, string defaultValue = "")
-		{
-			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
 	}
 
@@ -131,7 +137,11 @@ namespace UnityEngine
 				case Enum e: w.WriteNumberValue(Convert.ToInt64(e)); break;
 				case float f: w.WriteNumberValue(f); break;
 				case double d: w.WriteNumberValue(d); break;
-				case Object o: w.WriteStartObject(); w.WriteNumber("instanceID", 0); w.WriteEndObject(); break;
+				case Object o:
+					w.WriteStartObject();
+					w.WriteNumber("instanceID", 0);
+					w.WriteEndObject();
+					break;
 				case IList list:
 					w.WriteStartArray();
 					foreach (object item in list) WriteValue(w, item, depth);
@@ -181,8 +191,6 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
-		public override string ToString() { return width + " x " + height; }
 	}
 
 	public static class Screen
@@ -192,13 +200,13 @@ namespace UnityEngine
 		public static int height { get { return PlayerPrefs.GetInt("Screen height", 1080); } }
 		public static bool fullScreen { get { return PlayerPrefs.GetInt("Screen fullscreen", 1) == 1; } set { PlayerPrefs.SetInt("Screen fullscreen", value ? 1 : 0); } }
 		public static float dpi { get { return 96f; } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static Resolution[] resolutions
 		{
 			get
 			{
 				return new[] { (1280, 720), (1366, 768), (1600, 900), (1920, 1080) }
-					.Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
+					.Select(r => new Resolution { width = r.Item1, height = r.Item2 }).ToArray();
 			}
 		}
 		public static void SetResolution(int w, int h, bool full)
@@ -211,8 +219,7 @@ namespace UnityEngine
 
 	public static class Cursor
 	{
-		public static Texture2D current;
-		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { current = texture; }
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 	}
 
 	public static class SystemInfo
@@ -223,19 +230,27 @@ namespace UnityEngine
 	// Keys and mouse buttons pressed through the Headless hooks last for one frame.
 	public static class Input
 	{
-		static HashSet<KeyCode> keysNext = new HashSet<KeyCode>(), keysNow = new HashSet<KeyCode>();
-		static HashSet<int> downNext = new HashSet<int>(), downNow = new HashSet<int>(), upNext = new HashSet<int>(), upNow = new HashSet<int>();
+		static HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
+		static HashSet<KeyCode> keysNow = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount { get { return 0; } }
 
 		public static void PressKey(KeyCode key) { keysNext.Add(key); }
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
-		public static void PressMouseButton(int button) { downNext.Add(button); }
-		// Down the next frame, then held until released; up the frame after the release.
-		public static void HoldMouseButton(int button) { downNext.Add(button); held.Add(button); }
-		public static void ReleaseMouseButton(int button) { if (held.Remove(button)) upNext.Add(button); }
+
+		static HashSet<int> downNext = new HashSet<int>();
+		static HashSet<int> downNow = new HashSet<int>();
+		static HashSet<int> upNext = new HashSet<int>();
+		static HashSet<int> upNow = new HashSet<int>();
 		static HashSet<int> held = new HashSet<int>();
+		// Down the next frame, then held until released; up the frame after the release.
+		public static void HoldMouseButton(int button)
+		{
+			downNext.Add(button);
+			held.Add(button);
+		}
+		public static void ReleaseMouseButton(int button) { if (held.Remove(button)) upNext.Add(button); }
 
 		internal static void NextFrame()
 		{
@@ -248,7 +263,13 @@ namespace UnityEngine
 		}
 		internal static void Clear()
 		{
-			keysNext.Clear(); keysNow.Clear(); downNext.Clear(); downNow.Clear(); upNext.Clear(); upNow.Clear(); held.Clear();
+			keysNext.Clear();
+			keysNow.Clear();
+			downNext.Clear();
+			downNow.Clear();
+			upNext.Clear();
+			upNow.Clear();
+			held.Clear();
 			mousePosition = Vector3.zero;
 		}
 
@@ -269,18 +290,27 @@ namespace UnityEngine
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized }
+	public enum AnalyticsResult { Ok, AnalyticsDisabled }
 
+	// Events wait in a queue until FlushEvents sends them: here one line each on standard error.
 	public static class Analytics
 	{
-		public static bool enabled, deviceStatsEnabled;
-		public static readonly List<(string name, IDictionary<string, object> data)> events = new List<(string, IDictionary<string, object>)>();
-		public static int flushes;
-		public static void FlushEvents() { flushes++; }
+		public static bool enabled;
+		public static bool deviceStatsEnabled;
+		static readonly List<string> queued = new List<string>();
+
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
-			events.Add((customEventName, eventData));
+			if (!enabled)
+				return AnalyticsResult.AnalyticsDisabled;
+			queued.Add("Analytics event " + customEventName + ": " + string.Join(", ", eventData.Select(pair => pair.Key + " = " + pair.Value)));
 			return AnalyticsResult.Ok;
+		}
+		public static void FlushEvents()
+		{
+			foreach (string line in queued)
+				Console.Error.WriteLine(line);
+			queued.Clear();
 		}
 	}
 }
