@@ -170,17 +170,19 @@ public class CardsDeck : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Any weekend card, or one of those the player is allowed when a player is given.
+	/// Any weekend card: the weekend cell asks with no player.
 	/// </summary>
 	public Card GetWeekendCard(Player player) {
-		return player == null ? GetRandomCardInCategory(CardCategory.Weekend) : GetRandomCardInCategory(CardCategory.Weekend, player);
+		return GetRandomCardInCategory(CardCategory.Weekend);
 	}
 
 	/// <summary>
 	/// The monthly work event for the current player's work card. By the settings' chances (in
 	/// percent) the player is fired ("@fired", which EventView.Ok turns into FireFromWork of the card
 	/// named in remove), gets a rise or a cut (a bonus card aimed at the job, kept until the job
-	/// goes), or nothing happens. The month counter starts again either way.
+	/// goes), or nothing happens. The month counter starts again either way. The month cell always
+	/// asks to show the card: it waits in the game's queue, so the month card shown on the same
+	/// landing is answered first.
 	/// </summary>
 	public void ActionWork(bool show) {
 		Player player = Player.currentPlayer;
@@ -206,8 +208,6 @@ public class CardsDeck : MonoBehaviour {
 			// Unique, so that every rise or cut is kept beside the earlier ones.
 			card.id += "#" + Helpers.RandomString(8);
 		}
-		if (show) {
-			UIManager.instance.ShowEvent(card);
-		}
+		GameManager.instance.actionsQueue.Add(new QueueItem(QueueItemType.Event, player, card));
 	}
 }

@@ -220,6 +220,9 @@ public class GameManager : MonoBehaviour {
 			case QueueItemType.Kick:
 				KickPlayer(item.player);
 				break;
+			case QueueItemType.Event:
+				UIManager.instance.ShowEvent(item.card);
+				break;
 		}
 	}
 

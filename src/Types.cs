@@ -15,7 +15,7 @@ public enum CardCategory {
 // The order follows BalanceView's tab titles.
 public enum BalanceState { Undefined, Common, Income, Expense, Active, Passive, Time, Character }
 
-public enum QueueItemType { BookkeeperTaking, BookkeeperRemoving, CloseLoan, Kick, Notification }
+public enum QueueItemType { BookkeeperTaking, BookkeeperRemoving, CloseLoan, Kick, Notification, Event }
 
 // Menu is the no-game state under another name: LoadGameView loads from the start menu without asking.
 public enum GameState { NoGame, Menu = NoGame, Waiting, Moving }

@@ -57,34 +57,38 @@ public class CardsDeckTests
 	}
 
 	[Fact]
-	public void MonthlyWorkEventFiresAndRaises()
+	public void MonthlyWorkEventComesAfterTheMonthCardAndBothPay()
 	{
 		Harness.Boot();
 		Harness.NewGame();
 		Player player = Anna();
-		Card work = player.GetWork();
+		Card work = player.GetWork(), bonus = deck.GetCardByID("bonus");
+		EventView view = UIManager.instance.eventView;
+		EventMonth month = Harness.Find<EventMonth>();
 		int fired = SettingsManager.chanceFired, up = SettingsManager.chanceUp;
 		try {
-			// Two rises are both kept: the salary gains 10% twice.
-			SettingsManager.chanceFired = 0;
+			// Two rises (both kept: the salary gains 10% twice), then the job is lost with its pay.
 			SettingsManager.chanceUp = 100;
-			for (int i = 0; i < 2; i++) {
-				deck.ActionWork(true);
+			foreach (int chance in new[] { 0, 0, 100 }) {
+				SettingsManager.chanceFired = chance;
+				int salary = chance == 0 ? player.salary + work.income / 10 : 0;
+				long money = player.money + bonus.price + chance / 100 * work.priceFiredWork;
+				player.cardPerTurn = new HashSet<Card> { bonus };
+				// The month cell counts up to the job's interval.
+				player.kLastActionWork = work.actionInterval - 1;
+				month.ActivateEvent();
+				Assert.Equal(0, player.kLastActionWork);
+				Assert.Equal("bonus", view.card.id);
 				Harness.Call("EventView.Ok");
+				Harness.Wait(1);
+				Assert.True(view.isOn);
+				Assert.Equal(chance == 0 ? "@workup" : "@fired", view.card.id.Split('#')[0]);
+				Harness.Call("EventView.Ok");
+				Harness.Wait(1);
+				Assert.Equal(money, player.money);
+				Assert.Equal(salary, player.salary);
 			}
-			Assert.Equal(work.income + work.income / 5, player.salary);
-
-			// The month cell counts up to the job's interval, then the job is lost.
-			SettingsManager.chanceFired = 100;
-			EventMonth month = Harness.Find<EventMonth>();
-			month.PrepareCards();
-			player.kLastActionWork = work.actionInterval - 1;
-			month.ActivateEvent();
-			Assert.Equal("@fired", UIManager.instance.eventView.card.id);
-			Assert.Equal(0, player.kLastActionWork);
-			Harness.Call("EventView.Ok");
 			Assert.Null(player.GetWork());
-			Assert.Equal(0, player.salary);
 			Assert.Null(Headless.lastException);
 		} finally {
 			SettingsManager.chanceFired = fired;
