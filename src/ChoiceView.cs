@@ -229,7 +229,7 @@ public class ChoiceView : MonoBehaviour
                     IncomeScale numScale = (IncomeScale)buttonIndex;
                     CardCategory category = (CardCategory)System.Enum.Parse(typeof(CardCategory), dialogType.ToString() + numScale.ToString());
                     Hide();
-                    UIManager.instance.ShowEvent(CardsDeck.instance.GetRandomCardInCategory(category));
+                    UIManager.instance.ShowEvent(CardsDeck.instance.GetRandomCardInCategory(category, Player.currentPlayer));
                     break;
             }
         }

@@ -142,6 +142,16 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void OpportunityDealsNoHeldCardAndNoneWhoseNeedIsNotMet()
+	{
+		// The hotel is held and the factory wants a business plan: no big business is left to deal.
+		RichHuman().TakeCard(CardsDeck.instance.GetCardByID("hotel"));
+		UIManager.instance.ShowChoice(ChoiceType.Business);
+		Click("ChoiceView.button3");
+		Assert.Equal("@empty", UIManager.instance.eventView.card.id);
+	}
+
+	[Fact]
 	public void EducationGoesBackToTheChoiceAndTakesTheSelectedCourse()
 	{
 		Player player = RichHuman();
