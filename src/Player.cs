@@ -1480,7 +1480,7 @@ public class Player : MonoBehaviour {
 		moneyOp(lot.price);
 		lots.Remove(lot);
 		// Selling at or above the share set in settings raises mood.
-		if (!lot.isOpportunity && (float)lot.price / (float)lot.card.price >= SettingsManager.salePercentForMood) {
+		if (!lot.isOpportunity && (float)lot.price / (float)-lot.card.price >= SettingsManager.salePercentForMood) {
 			mood += SettingsManager.moodSale;
 		}
 		if (!lot.isOpportunity) {

@@ -92,6 +92,19 @@ public class MarketTests
 	}
 
 	[Fact]
+	public void LotSoldAtItsValueRaisesTheSellersMood()
+	{
+		Harness.Boot();
+		Harness.NewGame(false);
+		Player seller = PlayerAt(0);
+		Card business = CardsDeck.instance.GetDeck(CardCategory.BusinessSmall).First(c => seller.FindCard(c.id) == null);
+		seller.TakeCard(business);
+		int mood = seller.mood;
+		seller.SellLot(new MarketLot(seller.FindCard(business.id), seller, -business.price, -1));
+		Assert.Equal(mood + SettingsManager.moodSale, seller.mood);
+	}
+
+	[Fact]
 	public void OpportunityLotLeavesWhenItsLifetimeEnds()
 	{
 		Harness.Boot();
