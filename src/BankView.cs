@@ -168,9 +168,8 @@ public class BankView : MonoBehaviour
 			}
 			else if (UIManager.instance.cardView.isOn)
 			{
-				card = UIManager.instance.cardView.lot.card;
-				// This mutates the shared card: each UpdateUI call while the card view is open
-				// lowers price and raises loanSumMax by the lot price again.
+				// A copy: the loan covers the lot price too, while the lot's own card stays as it is.
+				card = UIManager.instance.cardView.lot.card.DeepCopy();
 				card.price -= UIManager.instance.cardView.lot.price;
 				card.loanSumMax += UIManager.instance.cardView.lot.price;
 			}

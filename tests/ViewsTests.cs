@@ -276,6 +276,22 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void BankOpenedFromALotsCardLeavesTheLotAsItIs()
+	{
+		Harness.Boot();
+		Harness.NewGame(false, false);
+		Card club = CardsDeck.instance.GetCardByID("fitness_club");
+		int price = club.price;
+		var lot = new MarketLot(club, GameManager.instance.players[1].GetComponent<Player>(), 10000, Marketplace.LifetimeForOpportunity(club));
+		UIManager.instance.cardView.Show(lot);
+		Click("CardView.bankButton");
+		Click("BankView.Close");
+		Click("CardView.bankButton");
+		Assert.Equal(price, lot.card.price);
+		Assert.Equal(10000, lot.price);
+	}
+
+	[Fact]
 	public void HoveredButtonShowsItsHintBubbleAfterAWhile()
 	{
 		Harness.Boot();
