@@ -1178,15 +1178,15 @@ public class Player : MonoBehaviour {
 		}
 		
 		// Money
-		moneyOp(cashflow);
-		
-		MakeSnapForHistory();
-		
 		if (cashflow > 0) {
 			LogManager.instance.Message(Localization.StringForKey("logMonthlyIncome"));
 		} else if (cashflow < 0) {
 			LogManager.instance.Message(Localization.StringForKey("logMonthlyExpense"));
 		}
+		moneyOp(cashflow);
+		
+		MakeSnapForHistory();
+		
 		prepareCard?.Invoke();
 	}
 	

@@ -292,6 +292,18 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void MonthlyIncomeLineNamesTheSumPaidInTheMonthACardEnds()
+	{
+		Player player = RichHuman();
+		Card job = CardsDeck.instance.GetCardByID("side_job").DeepCopy();
+		job.duration = 1;
+		player.TakeCard(job);
+		long money = player.money;
+		player.MonthlyUpdate();
+		Assert.Contains(" " + string.Format("{0:n0}", player.money - money) + "\u00A0", LastLogLine());
+	}
+
+	[Fact]
 	public void HoveredButtonShowsItsHintBubbleAfterAWhile()
 	{
 		Harness.Boot();
