@@ -95,4 +95,21 @@ public class CardsDeckTests
 			SettingsManager.chanceUp = up;
 		}
 	}
+
+	[Fact]
+	public void QuittingTheJobCostsAndDismissalPays()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		Player player = Anna();
+		Card work = player.GetWork();
+		long money = player.money;
+		UIManager.instance.cardView.Show(work);
+		Harness.Wait(0.5f);
+		Assert.Equal(string.Empty, Runner.Execute("click CardView.dropButton"));
+		Assert.Null(player.GetWork());
+		Assert.Equal(money - Math.Abs(work.priceQuitWork), player.money);
+		// Every job's data: quitting costs, a dismissal pays.
+		Assert.All(deck.GetDeck(CardCategory.Work), card => Assert.True(card.priceQuitWork <= 0 && card.priceFiredWork >= 0, card.id));
+	}
 }
