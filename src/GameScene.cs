@@ -364,7 +364,10 @@ public static class GameScene
 		var loanNew = Node("loanNewView", contentLoan.transform).AddComponent<LoanNewView>();
 		Slide(loanNew, "sumSlider", loanNew.SliderValueChanged, 0, 1, true);
 		Slide(loanNew, "yearsSlider", loanNew.SliderValueChanged, 1, 1, true);
-		Hint(Btn(loanNew, "checkoutButton", loanNew.Checkout, ""), "");
+		var checkout = Btn(loanNew, "checkoutButton", loanNew.Checkout, "");
+		// The bank is rebuilt after a loan, so its row shows and the limits follow the new cashflow.
+		checkout.onClick.AddListener(bank.UpdateUI);
+		Hint(checkout, "");
 		Bind(loanNew, "checkoutTrue", "hint_loanOk", "checkoutFalse", "hint_loanRejected");
 		var panelDeposit = Node("panelDeposit", bank.transform);
 		var contentDeposit = Node("contentDeposit", panelDeposit.transform);

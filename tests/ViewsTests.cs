@@ -303,6 +303,27 @@ public class ViewsTests
 		Assert.Contains(" " + string.Format("{0:n0}", player.money - money) + "\u00A0", LastLogLine());
 	}
 
+	// The bank's part of the screen, as the runner shows it.
+	static string BankShown()
+	{
+		return Runner.Execute("show").Split("[BankView]")[1].Split("\n[")[0];
+	}
+
+	[Fact]
+	public void LoanCheckoutRebuildsTheBankForTheNextOne()
+	{
+		RichHuman();
+		Click("Canvas/BalanceView/HUD/bankButton");
+		Click("LoanNewView.checkoutButton");
+		Harness.Wait(0.5f);
+		string shown = BankShown();
+		Assert.Contains("LoanItem(Clone)", shown);
+		Click("BankView.Close");
+		BookAll();
+		Click("Canvas/BalanceView/HUD/bankButton");
+		Assert.Equal(BankShown(), shown);
+	}
+
 	[Fact]
 	public void HoveredButtonShowsItsHintBubbleAfterAWhile()
 	{
