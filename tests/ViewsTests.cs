@@ -133,6 +133,16 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void OpportunityDealsNoHeldCardAndNoneWhoseNeedIsNotMet()
+	{
+		// The hotel is held and the factory wants a business plan: no big business is left to deal.
+		RichHuman().TakeCard(CardsDeck.instance.GetCardByID("hotel"));
+		UIManager.instance.ShowChoice(ChoiceType.Business);
+		Click("ChoiceView.button3");
+		Assert.Equal("@empty", UIManager.instance.eventView.card.id);
+	}
+
+	[Fact]
 	public void EducationGoesBackToTheChoiceAndTakesTheSelectedCourse()
 	{
 		Player player = RichHuman();
@@ -254,6 +264,55 @@ public class ViewsTests
 			player.MonthlyUpdate();
 		Assert.DoesNotContain(deposit, player.decks[(int)CardCategory.Deposit]);
 		Assert.Contains(Helpers.StringWithVars(Localization.StringForKey("logDepositLongClosed"), Helpers.VarsDictWithCard(deposit)), LogManager.instance.text.text);
+	}
+
+	[Fact]
+	public void BankOpenedFromALotsCardLeavesTheLotAsItIs()
+	{
+		Harness.Boot();
+		Harness.NewGame(false, false);
+		Card club = CardsDeck.instance.GetCardByID("fitness_club");
+		int price = club.price;
+		var lot = new MarketLot(club, GameManager.instance.players[1].GetComponent<Player>(), 10000, Marketplace.LifetimeForOpportunity(club));
+		UIManager.instance.cardView.Show(lot);
+		Click("CardView.bankButton");
+		Click("BankView.Close");
+		Click("CardView.bankButton");
+		Assert.Equal(price, lot.card.price);
+		Assert.Equal(10000, lot.price);
+	}
+
+	[Fact]
+	public void MonthlyIncomeLineNamesTheSumPaidInTheMonthACardEnds()
+	{
+		Player player = RichHuman();
+		Card job = CardsDeck.instance.GetCardByID("side_job").DeepCopy();
+		job.duration = 1;
+		player.TakeCard(job);
+		long money = player.money;
+		player.MonthlyUpdate();
+		Assert.Contains(" " + string.Format("{0:n0}", player.money - money) + "\u00A0", LastLogLine());
+	}
+
+	// The bank's part of the screen, as the runner shows it.
+	static string BankShown()
+	{
+		return Runner.Execute("show").Split("[BankView]")[1].Split("\n[")[0];
+	}
+
+	[Fact]
+	public void LoanCheckoutRebuildsTheBankForTheNextOne()
+	{
+		RichHuman();
+		Click("Canvas/BalanceView/HUD/bankButton");
+		Click("LoanNewView.checkoutButton");
+		Harness.Wait(0.5f);
+		string shown = BankShown();
+		Assert.Contains("LoanItem(Clone)", shown);
+		Click("BankView.Close");
+		BookAll();
+		Click("Canvas/BalanceView/HUD/bankButton");
+		Assert.Equal(BankShown(), shown);
 	}
 
 	[Fact]
