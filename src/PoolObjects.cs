@@ -32,13 +32,15 @@ public class PoolObjects : MonoBehaviour {
     }
 
     /// <summary>
-    /// A free copy from the pool of that name, made active; the pool grows when every copy is in use.
+    /// A free copy from the pool of that name, made active and last among its parent's children, as a new
+    /// copy would be; the pool grows when every copy is in use.
     /// </summary>
     public GameObject GetObject(string name) {
         GameObject free = objects[name].Find(copy => !copy.activeSelf);
         if (free == null) {
             free = MakeObject(settings.pools.Find(pool => pool.name == name));
         }
+        free.transform.SetAsLastSibling();
         free.SetActive(true);
         return free;
     }
