@@ -373,14 +373,13 @@ public static class GameScene
 		Btn(depositShort, "minusButton", depositShort.Minus, "#ui_takeOut");
 		Btn(depositShort, "plusButton", depositShort.Plus, "#ui_putIn");
 
-		// Prefab buttons carry no "#key" labels: only the scene's own labels are localized.
 		var loan = Node("LoanItem", null).AddComponent<LoanItemView>();
 		Persist(Slide(loan, "monthsSlider", null, 1, 1, true), loan, nameof(LoanItemView.SliderValueChanged));
-		Persist(Btn(loan, "payButton", null), loan, nameof(LoanItemView.Pay));
+		Persist(PrefabLabel.Add(Btn(loan, "payButton", null, string.Empty), "ui_pay"), loan, nameof(LoanItemView.Pay));
 		var deposit = Node("DepositItem", null).AddComponent<DepositLongView>();
 		Persist(Field(deposit, "sumField", null, 9), deposit, nameof(DepositLongView.FieldValueChanged));
-		Persist(Btn(deposit, "minusButton", null), deposit, nameof(DepositLongView.Minus));
-		Persist(Btn(deposit, "plusButton", null), deposit, nameof(DepositLongView.Plus));
+		Persist(PrefabLabel.Add(Btn(deposit, "minusButton", null, string.Empty), "ui_takeOut"), deposit, nameof(DepositLongView.Minus));
+		Persist(PrefabLabel.Add(Btn(deposit, "plusButton", null, string.Empty), "ui_open"), deposit, nameof(DepositLongView.Plus));
 		Bind(bank, "panelLoan", Rect(panelLoan), "contentLoan", Rect(contentLoan), "loanNewView", loanNew,
 			"panelDeposit", Rect(panelDeposit), "contentDeposit", Rect(contentDeposit), "depositShortView", depositShort,
 			"loanItemViewPrefab", Asset(loan.gameObject), "depositLongViewPrefab", Asset(deposit.gameObject));
@@ -684,5 +683,25 @@ public class PersistentCall : MonoBehaviour
 		if (control is InputField) ((InputField)control).onValueChanged.AddListener(value => call());
 		if (control is Toggle) ((Toggle)control).onValueChanged.AddListener(value => call());
 		if (control is Dropdown) ((Dropdown)control).onValueChanged.AddListener(value => call());
+	}
+}
+
+/// <summary>
+/// A button's label inside a prefab: the scene's "#key" labels are Localization's, a copy's label
+/// shows its key's text in the language of the moment when the copy wakes.
+/// </summary>
+public class PrefabLabel : MonoBehaviour
+{
+	public string key;
+
+	void Awake()
+	{
+		GetComponent<Text>().text = Localization.StringForKey(key);
+	}
+
+	public static Button Add(Button button, string key)
+	{
+		button.transform.Find("Label").gameObject.AddComponent<PrefabLabel>().key = key;
+		return button;
 	}
 }
