@@ -26,6 +26,7 @@ public class CameraMovement : MonoBehaviour
     public float minScrollSpeed = 100f;
     public float maxScrollSpeed = 500f;
     public float autoMoveSpeed = 300f;
+    [SerializeField]
     float endPointShift = 50f;
 
     Transform _transform;
@@ -110,8 +111,10 @@ public class CameraMovement : MonoBehaviour
                 }
             }
 
+            // Near enough ends the glide on its target.
             if (Vector2.Distance(_transform.position, endMarker) < 0.1)
             {
+                _transform.position = endMarker;
                 autoMoving = false;
             }
         }

@@ -48,7 +48,10 @@ public static class GameScene
 		game.playerPrefab = Token();
 		var collider = board.AddComponent<BoxCollider2D>();
 		collider.size = new Vector2(32, 22);
-		Bind(board.AddComponent<CameraMovement>(), "boardCollider", collider);
+		// Speeds in cells a second, so a glide of some nine cells and an edge scroll across the board
+		// take about a second; "arrived" comes within half a cell.
+		Bind(board.AddComponent<CameraMovement>(), "boardCollider", collider, "minScrollSpeed", 3f, "maxScrollSpeed", 15f,
+			"autoMoveSpeed", 10f, "endPointShift", 0.5f);
 
 		Canvas(element, game);
 	}
