@@ -18,12 +18,13 @@ public class StockManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The realty market against its start; 1.2 means realty costs a fifth more. 1 with no market.
+	/// The realty market against its start, the history's second entry as GraphView takes it; 1.2 means
+	/// realty costs a fifth more. 1 with no market.
 	/// </summary>
 	public float realtyFactor {
 		get {
-			if (realty == null || realty.stockHistory.Count == 0) {return 1f;}
-			return (float)realty.price / realty.stockHistory[0];
+			if (realty == null || realty.stockHistory.Count < 2) {return 1f;}
+			return (float)realty.price / realty.stockHistory[1];
 		}
 	}
 
@@ -35,13 +36,15 @@ public class StockManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A new party: the database's stocks, each history starting at its database price.
+	/// A new party: the database's stocks, each history starting with its database price twice, as
+	/// the graph and priceOriginal take the second entry for the start.
 	/// </summary>
 	public void NewMarket() {
 		LoadMarket(CardsDeck.instance.GetDeck(CardCategory.Stock));
 		foreach (Card card in stockCards) {
 			int startPrice = card.price;
 			card.stockHistory.Clear();
+			card.price = startPrice;
 			card.price = startPrice;
 		}
 	}
