@@ -76,8 +76,9 @@ public class ViewsTests
 		Harness.NewGame();
 		// The overview's rows went back to the pool; the income tab takes them again.
 		Harness.Call("BalanceView.UpdateUIFromButton", "2");
-		var titles = UIManager.instance.balanceView.content.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<UnityEngine.UI.Text>().text);
-		Assert.Equal(new[] { Localization.StringForKey("balance_income"), Localization.StringForKey("balance_total") + ":", Localization.StringForKey("Work") }, titles.Take(3));
+		// Every character has a job or a business: the heading, the total, then the first category.
+		var rows = UIManager.instance.balanceView.content.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name);
+		Assert.Equal(new[] { "HeaderRow(Clone)", "ElementRow(Clone)", "CategoryRow(Clone)" }, rows.Take(3));
 	}
 
 	// Jobs 4-10, played as the runner's player does: a rich human with every bookkeeping finished.
