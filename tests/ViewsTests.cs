@@ -60,6 +60,18 @@ public class ViewsTests
 		Assert.Equal(shown, content.Cast<Transform>().Count(t => t.gameObject.activeSelf));
 	}
 
+	[Fact]
+	public void RowsTakenBackFromThePoolComeInTheTabsOrder()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		// The overview's rows went back to the pool; the income tab takes them again.
+		Harness.Call("BalanceView.UpdateUIFromButton", "2");
+		// Every character has a job or a business: the heading, the total, then the first category.
+		var rows = UIManager.instance.balanceView.content.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name);
+		Assert.Equal(new[] { "HeaderRow(Clone)", "ElementRow(Clone)", "CategoryRow(Clone)" }, rows.Take(3));
+	}
+
 	// Jobs 4-10, played as the runner's player does: a rich human with every bookkeeping finished.
 	static Player RichHuman()
 	{
