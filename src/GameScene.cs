@@ -56,7 +56,6 @@ public static class GameScene
 		Canvas(element, game);
 	}
 
-
 	/// <summary>
 	/// 96 cells round a 30 x 20 rectangle, 8 a month: the month card first, then a fixed pattern
 	/// that brings every other event kind each month.
@@ -111,7 +110,6 @@ public static class GameScene
 		}
 		return Asset(token);
 	}
-
 
 	static void Canvas(GameObject element, GameManager game)
 	{
@@ -409,7 +407,6 @@ public static class GameScene
 		Btn(market, "Close", market.Hide, "#ui_close");
 	}
 
-
 	/// <summary>
 	/// The pooled rows of the balance sheet; returns the element row, which the character screen
 	/// shows too.
@@ -465,7 +462,6 @@ public static class GameScene
 		graph.linePrefab = Asset(line);
 		return graph;
 	}
-
 
 	/// <summary>
 	/// A window: its own object under the canvas with CanvasGroup, FadeInOut, Window and the view,
