@@ -290,7 +290,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, AnalyticsDisabled }
+	public enum AnalyticsResult { Ok, Disabled }
 
 	// Events wait in a queue until FlushEvents sends them: here one line each on standard error.
 	public static class Analytics
@@ -302,7 +302,7 @@ namespace UnityEngine.Analytics
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			if (!enabled)
-				return AnalyticsResult.AnalyticsDisabled;
+				return AnalyticsResult.Disabled;
 			queued.Add("Analytics event " + customEventName + ": " + string.Join(", ", eventData.Select(pair => pair.Key + " = " + pair.Value)));
 			return AnalyticsResult.Ok;
 		}
