@@ -179,9 +179,7 @@ public class GameManager : MonoBehaviour {
 		}
 		// The fail view holds the turn, but not the booking of what is sold to cover the debt:
 		// with no other window open the queue goes on.
-		bool failViewAlone = ui.failView.isOn && !(ui.bankView.isOn || ui.educationView.isOn || ui.choiceView.isOn
-			|| ui.eventView.isOn || ui.notificationView.isOn || ui.marketView.isOn || ui.stockView.isOn
-			|| ui.cardView.isOn || ui.bookKeeper.isOn || ui.timeView.isOn);
+		bool failViewAlone = ui.failView.isOn && !ui.OpenWindow(false);
 		if (ui.OpenWindow() && !(actionsQueue.Count > 0 && failViewAlone)) {
 			return;
 		}

@@ -114,16 +114,16 @@ public class UIManager : MonoBehaviour {
 
     /// <summary>
     /// True while any in-game window is showing; menu windows, the bank-free HUD and the yes/no
-    /// dialog are not counted.
+    /// dialog are not counted, nor the fail view when countFailView is false.
     /// </summary>
-    public bool OpenWindow() {
+    public bool OpenWindow(bool countFailView = true) {
 
         var open = 
                     bankView.isOn ||
                     educationView.isOn ||
                     choiceView.isOn ||
                     eventView.isOn ||
-                    failView.isOn ||
+                    (countFailView && failView.isOn) ||
                     notificationView.isOn ||
                     marketView.isOn || 
                     stockView.isOn ||
