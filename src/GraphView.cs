@@ -66,28 +66,29 @@ public class GraphView : MonoBehaviour {
         }
 
         else if (intData.Count < stepXCount) {
-            // Shorter series are padded by inserting copies of the second value at index 1. The
-            // loop runs count - intData.Count + 1 times, so the result is one longer than
-            // stepXCount, and the first value stays at the front.
+            // Shorter series are padded to stepXCount points by inserting copies of the second
+            // value at index 1, and the first value stays at the front.
             long value = intData[1];
-            for (int i = stepXCount - intData.Count; i >= 0; i--) intData.Insert(1, value);
+            for (int i = stepXCount - intData.Count; i > 0; i--) intData.Insert(1, value);
         }
 
         height = intData.Max();
         bottom = intData.Min();
 
-        // A flat series uses the full height as its range so the step is not zero. It is still
-        // zero when every value is 0, or when the range is less than stepYCount, since long
-        // division truncates it. Example: with max 250, min 50 and 10 steps, the step is 20.
+        // A flat series uses the full height as its range so the step is not zero. When every
+        // value is 0, or the range is less than stepYCount, long division truncates it to zero,
+        // and the step is 1. Example: with max 250, min 50 and 10 steps, the step is 20.
         stepYSize = (height - bottom == 0) ? height : height - bottom;
         stepYSize /= stepYCount;
+        if (stepYSize == 0) stepYSize = 1;
 
         // height is rounded down to a whole number of steps.
         height = stepYSize * stepYCount;
 
         // The offset is the lowest label in step units, rounded up. Example: a bottom of 50 with a
-        // step of 20 gives 3, so labels start at 60.
+        // step of 20 gives 3, so labels start at 60, and the points are drawn from there too.
         stepYOffset = Mathf.CeilToInt((float)bottom / (float)stepYSize);
+        bottom = stepYOffset * stepYSize;
 
 
         // y pointers ---------------------------------------------------------------
