@@ -237,6 +237,8 @@ public class CharacterView : MonoBehaviour
 
     void Update()
     {
+        // A screen that fades out has been answered and takes no second key.
+        if (!isOn) return;
         if(Input.GetKeyDown("escape"))
         {
             if(dreamSelection.activeSelf)

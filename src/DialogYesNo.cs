@@ -58,8 +58,9 @@ public class DialogYesNo : MonoBehaviour
 
     void Update()
     {
-        // Escape counts as No and Enter as Yes, but only while this object is active, since Update
-        // does not run otherwise.
+        // Escape counts as No and Enter as Yes, but only while the dialog is on: once answered it
+        // fades out and takes no second answer.
+        if (!isOn) return;
         if (Input.GetKeyDown("escape")) {
             SoundManager.instance.PlayClick();
             No();

@@ -108,6 +108,8 @@ public partial class PlayersCountView : MonoBehaviour
     //Обработчик события: "Escape" (назад) и "Enter" - "Вперед"
     void Update()
     {
+        // A screen that fades out has been answered and takes no second key.
+        if (!isOn) return;
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             Back();
