@@ -52,7 +52,9 @@ public class GameOverView : MonoBehaviour {
         List<GameObject> children = new List<GameObject>();
         foreach (RectTransform child in listContent) children.Add(child.gameObject);
         // Children are collected first and destroyed afterwards so the transform is not changed
-        // while it is being iterated.
+        // while it is being iterated. They leave the list at once, before the new rows are looked
+        // up by their index in the same frame.
+        listContent.DetachChildren();
         children.ForEach(child => GameObject.Destroy(child));
     }
 

@@ -63,7 +63,8 @@ public class StockView : MonoBehaviour
     #region Установка предыдущего состояния
     /// <summary>
     /// Children are copied to a list first and destroyed afterwards, not destroyed while the
-    /// transform is being looped over.
+    /// transform is being looped over. They leave the list at once, as the destroy waits for the
+    /// frame's end and the new rows are looked up by their index before that.
     /// </summary>
     private void Clear()
     {
@@ -72,11 +73,13 @@ public class StockView : MonoBehaviour
         {
             currentChildren.Add(child.gameObject);
         }
+        listContent.DetachChildren();
         currentChildren.ForEach(child => Destroy(child));
     }
 
     private void Setup(Card cardForSelect = null)
     {
+        Card holding = cardForSelect;
         Clear();
         //the height of the inner window zero
         listContent.offsetMax = new Vector2(listContent.offsetMax.x, 0f);
@@ -114,9 +117,9 @@ public class StockView : MonoBehaviour
         }
 
         ListItemSelected(indexOfCarForSelect);
-        // When Setup is given a card, playerCard is set by the list selection, so that holding
-        // stays chosen.
-        var card = playerCard;
+        // When Setup is given one of the player's holdings, that holding is chosen in place of
+        // the first one that the list selection took.
+        var card = playerCards.Contains(holding) ? holding : null;
         if (card != null)
         {
             dropdown.value = playerCards.IndexOf(card);

@@ -54,6 +54,7 @@ namespace UnityEngine
 			parentT.children.Remove(this);
 			parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
 		}
+		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
