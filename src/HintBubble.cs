@@ -12,6 +12,9 @@ public class HintBubble : MonoBehaviour {
     public static Text titleText;
     public static Text descriptionText;
     public static bool hover;
+    // The hint that the pointer entered last, and the frame in which the timer last moved.
+    static HintBubble current;
+    static int timerFrame;
     public static float timer;
     public static float delay = 2f;
     public static FadeInOut fader;
@@ -59,6 +62,7 @@ public class HintBubble : MonoBehaviour {
     void OnMouseEnter(BaseEventData baseEvent)
     {
         hover = true;
+        current = this;
         // A leading "#" marks a localization key. A lone "#" is shown as it is.
         if (title.Length > 1 && title.Substring(0, 1) == "#")
         {
@@ -121,6 +125,9 @@ public class HintBubble : MonoBehaviour {
 
 	void Update () {
 
+        // Every hint runs this, but the shared timer moves once a frame.
+        if (timerFrame == Time.frameCount) return;
+        timerFrame = Time.frameCount;
         if (hover)
         {
             if (timer < delay)
@@ -170,7 +177,7 @@ public class HintBubble : MonoBehaviour {
     {
         // If the element is disabled while hovered, hover is reset and the bubble is hidden at
         // once without a fade.
-        if (hover)
+        if (hover && current == this)
         {
             hover = false;
             bubbleRect.gameObject.SetActive(false);
