@@ -358,11 +358,11 @@ public class BalanceView : MonoBehaviour
 				{
 					temp += tempItems[state];
 				}
-				// Free time never goes below 0. If the player is short of time, the signed total
-				// is shown again as time needed.
+				// Free time never goes below 0. If the player is short of time, counting the held
+				// card, the signed total is shown again as time needed.
 				OutputElementRow(Localization.StringForKey("balance_timeFree") + ":",
 				                 Mathf.Clamp(temp, 0, int.MaxValue), Localization.units.time);
-				if (player.time < 0)
+				if (temp < 0)
 				{
 					OutputElementRow(Localization.StringForKey("balance_timeNeed") + ":",
 					                 temp, Localization.units.time);
