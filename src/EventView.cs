@@ -500,9 +500,10 @@ public class EventView : MonoBehaviour
 			if (stockPrice != 0)
 			{
 				stockCount = AIManager.instance.StockCountForTaking(card, Player.currentPlayer);
-				// Dividing by -stockPrice gives a positive count for a negative price. The zero
-				// price case is handled separately to avoid dividing by zero.
-				stockCount = Mathf.Clamp(stockCount, 0, (int)(Player.currentPlayer.money / -stockPrice));
+				// Dividing by -stockPrice gives a positive count for a negative price, and none
+				// for a bot in debt. The zero price case is handled separately to avoid dividing by
+				// zero.
+				stockCount = Mathf.Clamp(stockCount, 0, Mathf.Max(0, (int)(Player.currentPlayer.money / -stockPrice)));
 			}
 			else
 			{
