@@ -74,7 +74,9 @@ public class DebugView : MonoBehaviour
             UIManager.instance.stockView.UpdateForStockCard(UIManager.instance.stockView.selectedCard);
         }
         // Runs after the stock update so the player's balance reflects the new prices.
-        Player.currentPlayer.UpdateBalance();
+        if (Player.currentPlayer != null) {
+            Player.currentPlayer.UpdateBalance();
+        }
     }
 
     public void MakeTurn(int dicesResult)

@@ -51,8 +51,8 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         {
             boundsTransform = canvasTransform;
         }
-        // With false, the local position is kept rather than the world one.
-        rt.SetParent(canvasTransform, false);
+        // With true, the world position is kept, so the element stays under the pointer.
+        rt.SetParent(canvasTransform, true);
     }
 
     public void OnDrag(PointerEventData eventData)
