@@ -632,10 +632,11 @@ public class Player : MonoBehaviour {
 				}
 			}
 		}
-		// Removing a higher-education card lowers its count variable.
+		// Removing a higher-education card lowers its count variable, which a start card may
+		// never have given.
 		if (card.category == CardCategory.HighEducation) {
 			if (removeDepends && card.give.Contains("вышка")) {
-				this.variables["вышка"] -= 1;
+				this.AddValueToVariableForKey(-1, "вышка");
 			}
 		}
 		// Business or realty removal queues closing the loan taken for it.
@@ -1535,7 +1536,7 @@ public class Player : MonoBehaviour {
 					Helpers.StringWithVars(Localization.StringForKey("fireWorkLog"), Helpers.VarsDictWithCard(work))
 				);
 				moneyOp(work.priceFiredWork);
-			} else if (work.priceQuitWork != 0) {
+			} else if (!fired && work.priceQuitWork != 0) {
 				SettingsManager.instance.notifEventIgnore = true;
 				Notificate(
 					Localization.StringForKey("notificationQuitWorkTitle"),
