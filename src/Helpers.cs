@@ -428,10 +428,11 @@ public class Helpers
         // Get Members
         Type type = thing.GetType();
 
-        // Members are cached per runtime type, so reflection runs once per type.
+        // Members are cached per runtime type, so reflection runs once per type. Indexers and
+        // properties without a getter can't be read without arguments, so they are left out.
         if (!__MemberInfos.ContainsKey(type)) {
             __MemberInfos[type] = new List<MemberInfo>();
-            __MemberInfos[type].AddRange(type.GetProperties(__BindingFlags));
+            __MemberInfos[type].AddRange(type.GetProperties(__BindingFlags).Where(p => p.CanRead && p.GetIndexParameters().Length == 0));
             __MemberInfos[type].AddRange(type.GetFields(__BindingFlags));
         }
 

@@ -19,6 +19,7 @@ namespace Achievements
         /// </summary>
         public void ResetData()
         {
+            if (_achievements == null) Start();
             foreach (var data in _achievements)
             {
                 // An internalId of "a1" gives the key "a1_count".
