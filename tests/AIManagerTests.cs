@@ -106,6 +106,16 @@ public class AIManagerTests
 	}
 
 	[Fact]
+	public void BotInDebtShownAStockBuysNone()
+	{
+		Player bot = Someone(-50000, 0);
+		bot.isBot = true;
+		UIManager.instance.ShowEvent(CardsDeck.instance.GetCardByID("золото"));
+		Assert.Empty(bot.decks[(int)CardCategory.Stock]);
+		Assert.Equal(-50000, bot.money);
+	}
+
+	[Fact]
 	public void ChoicesFallBackWhenNothingIsAffordable()
 	{
 		Player player = Someone(1000000000, 1000000);

@@ -16,6 +16,7 @@ public class AchievementsTests
 		System.Func<int> logged = () => LogManager.instance.text.text.Split('\n').Count(line => line.Contains(log));
 
 		// achievements.json: three dentist visits.
+		MonoBehaviourSingleton<AchievementsManager>.Instance.ResetData();
 		player.TakeCard(dentist);
 		player.TakeCard(dentist);
 		MonoBehaviourSingleton<AchievementsManager>.Instance.ResetData();

@@ -66,6 +66,25 @@ public class StartTests
 	}
 
 	[Fact]
+	public void EnterPressedAgainWhileAScreenFadesOutCountsOnce()
+	{
+		Harness.Boot();
+		Harness.Call("MenuView.NewGame");
+		Harness.Wait(1);
+		// Next on the players screen, then the dream on the character screen
+		Runner.Execute("key Return");
+		Runner.Execute("key Return");
+		Harness.Wait(1);
+		// the dream taken, and Enter again as the screen goes
+		Runner.Execute("key Return");
+		Runner.Execute("key Return");
+		Harness.Wait(2);
+		Assert.Null(Headless.lastException);
+		Assert.Single(Headless.LiveObjects().OfType<Player>());
+		Assert.Equal(GameState.Waiting, GameManager.instance.state);
+	}
+
+	[Fact]
 	public void EscapeInAGameOpensTheMenuWhereANewGameAsksFirstAndStartsAfresh()
 	{
 		Harness.Boot();

@@ -132,6 +132,33 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void FiredFromAJobWithoutFirePayIsNotChargedTheQuitFee()
+	{
+		Player player = RichHuman();
+		Card job = CardsDeck.instance.GetCardByID("manager").DeepCopy();
+		job.id = "test_job";
+		job.priceFiredWork = 0;
+		player.TakeCard(job);
+		long money = player.money;
+		player.FireFromWork(job, false, true);
+		Assert.Equal(money, player.money);
+	}
+
+	[Fact]
+	public void DegreeLeftWithoutItsCountVariableIsRemoved()
+	{
+		Player player = RichHuman();
+		Card degree = CardsDeck.instance.GetCardByID("economics_degree").DeepCopy();
+		degree.id = "test_degree";
+		player.TakeCard(degree);
+		// as a start card, whose give never ran
+		player.variables.Remove("вышка");
+		player.LeaveEducation(degree);
+		Assert.Null(player.FindCard("test_degree"));
+		Assert.Equal(0, player.VariableValueForKey("вышка"));
+	}
+
+	[Fact]
 	public void OpportunityGoesBackFromAScaleAndDealsThatScalesCard()
 	{
 		RichHuman();
@@ -198,6 +225,82 @@ public class ViewsTests
 		Click("BookkeeperView.doneButton");
 		Assert.False(book.isOn);
 		Assert.NotNull(player.FindCard("side_job"));
+	}
+
+	[Fact]
+	public void HeldCardTakingMoreThanTheFreeTimeShowsTheTimeNeeded()
+	{
+		Player player = RichHuman();
+		Card job = CardsDeck.instance.GetCardByID("side_job").DeepCopy();
+		job.time = -(player.time + 30);
+		player.TakeCard(job, true);
+		GameManager.instance.checkQueue = true;
+		Harness.Wait(1);
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		var targets = (List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(UIManager.instance.bookKeeper);
+		var rows = (List<GameObject>)typeof(BookkeeperView).GetField("rows", flags).GetValue(UIManager.instance.bookKeeper);
+		DragTo(rows[targets.IndexOf(BalanceState.Time)], BalanceState.Time);
+		Assert.Contains(Localization.StringForKey("balance_timeNeed") + ": | -30", Runner.Execute("show"));
+	}
+
+	[Fact]
+	public void DialogAnswersOnceThoughTheKeyComesAgainWhileItFades()
+	{
+		Harness.Boot();
+		Harness.NewGame();
+		int answers = 0;
+		UIManager.instance.ShowDialogYesNo("title", "text", response => answers++);
+		Harness.Wait(1);
+		Runner.Execute("key Return");
+		Runner.Execute("key Return");
+		Assert.Equal(1, answers);
+	}
+
+	[Fact]
+	public void GraphDrawsEveryPointWhereItsLabelsSay()
+	{
+		Harness.Boot();
+		GraphView graph = Harness.Find<GraphView>();
+		Transform content = graph.transform.Find("content");
+		// 300 px high in 10 steps: a label every 30 px.
+		System.Func<string, List<RectTransform>> drawn = name => content.Cast<RectTransform>().Where(t => t.name == name).ToList();
+		// Steps of 20 and labels from 60: 250 stands 9.5 steps up.
+		graph.Setup(new List<long> { 50, 250, 130 }, false, 3, 10);
+		Headless.Frame();
+		Assert.Equal("60", drawn("PointerY(Clone)")[0].GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal(9.5f * 30, drawn("Line(Clone)")[1].anchoredPosition.y, 3);
+		// Padded to five points, the first is drawn too: 100 is the lowest label.
+		graph.Setup(new List<long> { 100, 200, 300 }, false, 5, 10);
+		Headless.Frame();
+		Assert.Equal(0f, drawn("Line(Clone)")[0].anchoredPosition.y);
+		// A flat zero series still has steps.
+		graph.Setup(new List<long> { 0, 0, 0 }, false, 3, 10);
+		Headless.Frame();
+		Assert.All(drawn("Line(Clone)"), line => Assert.Equal(0f, line.anchoredPosition.y));
+	}
+
+	[Fact]
+	public void StockHoldingSoldInPartStaysChosenAndItsRowLit()
+	{
+		Player player = RichHuman();
+		foreach (string count in new[] { "1", "3" })
+		{
+			UIManager.instance.ShowEvent(CardsDeck.instance.GetCardByID("золото"));
+			Runner.Execute("set EventView.stockCountField " + count);
+			Click("EventView.stockUpButton");
+			BookAll();
+		}
+		Card second = player.decks[(int)CardCategory.Stock].Single(c => c.stockCount == 3);
+		var countField = UIManager.instance.stockView.transform.Find("sellPanel/countField").GetComponent<UnityEngine.UI.InputField>();
+		ClickRow(BalanceState.Active, second);
+		Assert.Equal("3", countField.text);
+		Runner.Execute("set StockView.countField 1");
+		Click("StockView.sellButton");
+		Assert.Equal(2, second.stockCount);
+		Assert.Equal("2", countField.text);
+		int index = StockManager.instance.stockCards.FindIndex(c => c.id == "золото");
+		var lit = UIManager.instance.stockView.transform.Find("listContent").Cast<Transform>().Select(t => t.GetComponent<UnityEngine.UI.Button>().colors.normalColor.a > 0);
+		Assert.Equal(Enumerable.Range(0, StockManager.instance.stockCards.Count).Select(i => i == index), lit);
 	}
 
 	// The left button held on the row (its middle, on the screen) and let go on the tab.
@@ -333,8 +436,10 @@ public class ViewsTests
 		Harness.Boot();
 		Harness.NewGame();
 		Runner.Execute("hover UIManager.turnButton");
+		// The other hints on the screen don't speed the wait up.
+		Harness.Wait(HintBubble.delay / 2);
 		Assert.False(HintBubble.isOn);
-		Harness.Wait(HintBubble.delay);
+		Harness.Wait(HintBubble.delay / 2 + 0.1f);
 		Assert.True(HintBubble.isOn);
 		Assert.Equal(Localization.StringForKey("hint_turn"), HintBubble.titleText.text);
 		Runner.Execute("hover");
