@@ -213,9 +213,7 @@ public class ViewsTests
 		Harness.Wait(1);
 		BookkeeperView book = UIManager.instance.bookKeeper;
 		Assert.True(book.isOn);
-		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-		var targets = (List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(book);
-		var rows = (List<GameObject>)typeof(BookkeeperView).GetField("rows", flags).GetValue(book);
+		var (targets, rows) = BookkeeperRows();
 		// A row dropped on another tab is not booked on the sheet and stays to be dragged again.
 		DragTo(rows[0], targets[0] == BalanceState.Expense ? BalanceState.Income : BalanceState.Expense);
 		Assert.True(rows[0].GetComponent<Draggable>().enabled);
@@ -236,9 +234,7 @@ public class ViewsTests
 		player.TakeCard(job, true);
 		GameManager.instance.checkQueue = true;
 		Harness.Wait(1);
-		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-		var targets = (List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(UIManager.instance.bookKeeper);
-		var rows = (List<GameObject>)typeof(BookkeeperView).GetField("rows", flags).GetValue(UIManager.instance.bookKeeper);
+		var (targets, rows) = BookkeeperRows();
 		DragTo(rows[targets.IndexOf(BalanceState.Time)], BalanceState.Time);
 		Assert.Contains(Localization.StringForKey("balance_timeNeed") + ": | -30", Runner.Execute("show"));
 	}
@@ -301,6 +297,15 @@ public class ViewsTests
 		int index = StockManager.instance.stockCards.FindIndex(c => c.id == "золото");
 		var lit = UIManager.instance.stockView.transform.Find("listContent").Cast<Transform>().Select(t => t.GetComponent<UnityEngine.UI.Button>().colors.normalColor.a > 0);
 		Assert.Equal(Enumerable.Range(0, StockManager.instance.stockCards.Count).Select(i => i == index), lit);
+	}
+
+	// The open bookkeeper's rows and the tab each one belongs on.
+	static (List<BalanceState>, List<GameObject>) BookkeeperRows()
+	{
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		BookkeeperView book = UIManager.instance.bookKeeper;
+		return ((List<BalanceState>)typeof(BookkeeperView).GetField("targets", flags).GetValue(book),
+			(List<GameObject>)typeof(BookkeeperView).GetField("rows", flags).GetValue(book));
 	}
 
 	// The left button held on the row (its middle, on the screen) and let go on the tab.
