@@ -1028,6 +1028,8 @@ public class Player : MonoBehaviour {
 					mood += SettingsManager.moodMonthlyStep;
 				}
 			}
+			// The drift itself is no mood change: the next month drifts again.
+			moodChanged = false;
 		}
 
 		// Building Upgrade
