@@ -211,7 +211,7 @@ public static class SaveLoad
         }
     }
 
-    static void SaveToBinary()
+    static bool SaveToBinary()
     {
         try
         {
@@ -219,10 +219,12 @@ public static class SaveLoad
             FileStream file = File.Create(savesPath);
             formatter.Serialize(file, savedGames);
             file.Close();
+            return true;
         }
         catch
         {
             Debug.LogWarning("Ошибка сохранения");
+            return false;
         }
     }
 
@@ -268,8 +270,8 @@ public static class SaveLoad
             SaveLoad.savedGames[SaveLoad.savedGames.IndexOf(save)] = new SavedGame();
         }
 
-        SaveLoad.SaveToBinary();
-        LogManager.instance.Message(Localization.StringForKey("logGameSaved"));
+        if (SaveLoad.SaveToBinary())
+            LogManager.instance.Message(Localization.StringForKey("logGameSaved"));
     }
 
     public static void LoadGame(SavedGame savedGame)
