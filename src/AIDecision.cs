@@ -180,6 +180,7 @@ public class AIDecision {
 	public AIDecision SeqAssert(bool condition, string True, string False = null) {
 		if (!seqFoundTrue) {
 			Assert(condition, True, False);
+			seqFoundTrue = condition;
 		}
 		return this;
 	}

@@ -171,6 +171,7 @@ public class SettingsManager : MonoBehaviour {
 		LoadUserSettings();
 		if (Localization.languages.Count == 0)
 			Localization.LoadLocalization();
+		allowedResolutions.Clear();
 		foreach (Resolution resolution in Screen.resolutions)
 		{
 			// Only modes of at least 1024x600 are offered. If none qualify, the current window
