@@ -132,34 +132,24 @@ public class Card
         {
             string text = null;
             // An empty translation counts as missing, and the subtitle is tried next.
-            bool flag = !this._title.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0;
-            if (flag)
+            if (!this._title.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0)
             {
                 text = null;
             }
-            bool flag2 = text != null;
-            if (!flag2)
+            if (text == null)
             {
                 // If the subtitle key is absent, text is null after TryGetValue, so the fallback
                 // below still applies. A non-empty subtitle is used as the title.
-                bool flag3 = this._subtitle.TryGetValue(Localization.currentLanguage, out text) && text.Length <= 0;
-                if (flag3)
+                if (this._subtitle.TryGetValue(Localization.currentLanguage, out text) && text.Length <= 0)
                 {
                     text = null;
                 }
             }
-            bool flag4 = text != null;
-            if (!flag4)
+            if (text == null)
             {
                 // Placeholder such as "#en:id0" marks a missing translation visibly instead of
                 // showing blank text.
-                text = string.Concat(new string[]
-                {
-                    "#",
-                    Localization.currentLanguage,
-                    ":",
-                    this.id
-                });
+                text = "#" + Localization.currentLanguage + ":" + this.id;
             }
             return text;
         }
@@ -180,31 +170,21 @@ public class Card
         get
         {
             string text = null;
-            bool flag = !this._subtitle.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0;
-            if (flag)
+            if (!this._subtitle.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0)
             {
                 text = null;
             }
-            bool flag2 = text != null;
-            if (!flag2)
+            if (text == null)
             {
                 // Mirror of title: falls back to the title text for the current language.
-                bool flag3 = this._title.TryGetValue(Localization.currentLanguage, out text) && text.Length <= 0;
-                if (flag3)
+                if (this._title.TryGetValue(Localization.currentLanguage, out text) && text.Length <= 0)
                 {
                     text = null;
                 }
             }
-            bool flag4 = text != null;
-            if (!flag4)
+            if (text == null)
             {
-                text = string.Concat(new string[]
-                {
-                    "#",
-                    Localization.currentLanguage,
-                    ":",
-                    this.id
-                });
+                text = "#" + Localization.currentLanguage + ":" + this.id;
             }
             return text;
         }
@@ -225,21 +205,14 @@ public class Card
         get
         {
             string text = null;
-            bool flag = !this._subcategory.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0;
-            if (flag)
+            if (!this._subcategory.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0)
             {
                 text = null;
             }
-            bool flag2 = text != null;
-            if (!flag2)
+            if (text == null)
             {
                 // Unlike title, this placeholder has no card id, for example "#en:subcategory".
-                text = string.Concat(new string[]
-                {
-                    "#",
-                    Localization.currentLanguage,
-                    ":subcategory"
-                });
+                text = "#" + Localization.currentLanguage + ":subcategory";
             }
             return text;
         }
@@ -260,20 +233,13 @@ public class Card
         get
         {
             string text = null;
-            bool flag = !this._description.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0;
-            if (flag)
+            if (!this._description.TryGetValue(Localization.currentLanguage, out text) || text.Length <= 0)
             {
                 text = null;
             }
-            bool flag2 = text != null;
-            if (!flag2)
+            if (text == null)
             {
-                text = string.Concat(new string[]
-                {
-                    "#",
-                    Localization.currentLanguage,
-                    ":description"
-                });
+                text = "#" + Localization.currentLanguage + ":description";
             }
             return text;
         }
@@ -296,8 +262,7 @@ public class Card
             string text = null;
             // Log texts fall back to an empty string, not a placeholder, so a missing entry prints
             // nothing.
-            bool flag = !this._logTaked.TryGetValue(Localization.currentLanguage, out text);
-            if (flag)
+            if (!this._logTaked.TryGetValue(Localization.currentLanguage, out text))
             {
                 text = string.Empty;
             }
@@ -320,8 +285,7 @@ public class Card
         get
         {
             string text = null;
-            bool flag = !this._logReject.TryGetValue(Localization.currentLanguage, out text);
-            if (flag)
+            if (!this._logReject.TryGetValue(Localization.currentLanguage, out text))
             {
                 text = string.Empty;
             }
@@ -338,17 +302,15 @@ public class Card
     {
         get
         {
-            bool flag = this.isStock && this.stockHistory.Count > 0;
             int result;
-            if (flag)
+            if (this.isStock && this.stockHistory.Count > 0)
             {
                 // Once a stock has history, _price is ignored by the getter.
-                result = Enumerable.Last<int>(this.stockHistory);
+                result = this.stockHistory.Last();
             }
             else
             {
-                bool flag2 = this.isRealty || this.realtyFactor;
-                if (flag2)
+                if (this.isRealty || this.realtyFactor)
                 {
                     // Applies to realty and to any card with realtyFactor set. For such cards
                     // _price is never read here, and basePrice is used instead.
@@ -356,8 +318,7 @@ public class Card
                 }
                 else
                 {
-                    bool flag3 = this.isLoan;
-                    if (flag3)
+                    if (this.isLoan)
                     {
                         result = -this.loanMonthlyMain * this.duration;
                     }
@@ -395,16 +356,14 @@ public class Card
         {
             // Index 1 is used, not 0, because the first entry needs a later one after it before it
             // can be treated as the original. With a single entry, this returns _price.
-            bool flag = this.isStock && this.stockHistory.Count > 1;
             int result;
-            if (flag)
+            if (this.isStock && this.stockHistory.Count > 1)
             {
                 result = this.stockHistory[1];
             }
             else
             {
-                bool flag2 = this.isLoan;
-                if (flag2)
+                if (this.isLoan)
                 {
                     result = this.price;
                 }
@@ -421,9 +380,8 @@ public class Card
     {
         get
         {
-            bool flag = this.isLoan;
             int result;
-            if (flag)
+            if (this.isLoan)
             {
                 // A loan always costs principal plus interest each month, for example 500 + 100
                 // gives -600, whatever _income holds.
@@ -445,16 +403,14 @@ public class Card
     {
         get
         {
-            bool flag = this.isBusiness;
             int result;
-            if (flag)
+            if (this.isBusiness)
             {
                 // The bonus is taken as an absolute amount and then signed by the bonus alone. For
                 // example, income 1000 and bonusBusiness -0.2 give 800, and income -1000 with
                 // bonus 0.2 gives -800.
-                int num = Mathf.Abs((int)((float)this._income * this.bonusBusiness));
-                bool flag2 = this.bonusBusiness < 0f;
-                if (flag2)
+                int num = Mathf.Abs((int)(this._income * this.bonusBusiness));
+                if (this.bonusBusiness < 0f)
                 {
                     num *= -1;
                 }
@@ -462,8 +418,7 @@ public class Card
             }
             else
             {
-                bool flag3 = this.isWork;
-                if (flag3)
+                if (this.isWork)
                 {
                     // The fractional bonus is truncated before rounding. For example, 1000 × 0.15
                     // gives 1150.
@@ -471,8 +426,7 @@ public class Card
                 }
                 else
                 {
-                    bool flag4 = this.isRealty;
-                    if (flag4)
+                    if (this.isRealty)
                     {
                         result = Helpers.MoneyCeil(this._income + (int)(this._income * this.bonusRealty), 1f);
                     }
@@ -496,15 +450,14 @@ public class Card
     {
         get
         {
-            bool flag = this.price == 0;
             float result;
-            if (flag)
+            if (this.price == 0)
             {
                 result = 0f;
             }
             else
             {
-                result = (float)(this.incomeWithBonus * 12) / (float)(-(float)this.price);
+                result = this.incomeWithBonus * 12 / -(float)this.price;
             }
             return result;
         }
@@ -514,9 +467,8 @@ public class Card
     {
         get
         {
-            bool flag = this.time == 0;
             int result;
-            if (flag)
+            if (this.time == 0)
             {
                 result = 0;
             }
@@ -524,7 +476,7 @@ public class Card
             {
                 // Integer truncation toward zero, for example income 100 over time 3 gives 33. A
                 // time of 0 yields 0.
-                result = (int)((float)this.income / (float)this.time);
+                result = (int)((float)this.income / this.time);
             }
             return result;
         }
@@ -534,9 +486,8 @@ public class Card
     {
         get
         {
-            bool flag = this.delayed.Count > 0;
             int result;
-            if (flag)
+            if (this.delayed.Count > 0)
             {
                 // Only the first delayed event counts, so the list order defines the current
                 // delay.
@@ -583,8 +534,7 @@ public class Card
     {
         foreach (string text in Helpers.SeparateString(this.give))
         {
-            bool flag = !text.Contains("=");
-            if (flag)
+            if (!text.Contains("="))
             {
                 return true;
             }
@@ -596,9 +546,8 @@ public class Card
     {
         get
         {
-            bool flag = this.isRealty;
             int result;
-            if (flag)
+            if (this.isRealty)
             {
                 // Realty loan limits follow the market factor in the same way as the price, so the
                 // limit keeps pace with the cost.
@@ -818,8 +767,7 @@ public class Card
     {
         foreach (string text in Helpers.SeparateString(this.give))
         {
-            bool flag = text == searchVar;
-            if (flag)
+            if (text == searchVar)
             {
                 return true;
             }
@@ -830,8 +778,7 @@ public class Card
     public bool IsCardHaveTarget(string searchTarget)
     {
         // An empty target list matches every target.
-        bool flag = targets == string.Empty;
-        if (flag)
+        if (targets == string.Empty)
         {
             return true;
         }
@@ -853,8 +800,7 @@ public class Card
         this.give = option.give;
         // Runs after give is replaced, so it tests the option's give string. A duration of 0
         // together with flags becomes -1, the field's default.
-        bool flag = this.duration == 0 && this.GiveFlags();
-        if (flag)
+        if (this.duration == 0 && this.GiveFlags())
         {
             this.duration = -1;
         }
@@ -874,8 +820,7 @@ public class Card
     {
         this.income = delayedEvent.income;
         this.time = delayedEvent.time;
-        bool flag = delayedEvent.give.Length > 0;
-        if (flag)
+        if (delayedEvent.give.Length > 0)
         {
             // Appends to the existing give string. Repeated delayed events can therefore
             // accumulate duplicate entries.
