@@ -31,8 +31,8 @@ public class SavedGame
         foreach(var playerObj in GameManager.instance.players)
         {
             Player player = playerObj.GetComponent<Player>();
-            SavedPlayer sharedPlayer = new SavedPlayer(player);
-            players.Add(sharedPlayer);
+            SavedPlayer savedPlayer = new SavedPlayer(player);
+            players.Add(savedPlayer);
         }
     }
 
@@ -302,12 +302,12 @@ public static class SaveLoad
             player.history = savedPlayer.history.DeepCopy();
             
             player.decks = new List<HashSet<Card>>();
-            foreach(var clientDeck in savedPlayer.decks)
+            foreach(var savedDeck in savedPlayer.decks)
             {
                 HashSet<Card> deck = new HashSet<Card>();
-                foreach(var clientCard in clientDeck)
+                foreach(var savedCard in savedDeck)
                 {
-                    deck.Add(clientCard.DeepCopy());
+                    deck.Add(savedCard.DeepCopy());
                 }
                 player.decks.Add(deck);
             }
@@ -320,7 +320,7 @@ public static class SaveLoad
                 player.basket.SetTitleDict(Localization.DictionaryForKey("basketCardTitle"));
                 player.basket.SetDescriptionDict(Localization.DictionaryForKey("basketCardDescription"));
                 player.basket.bonusBasket = SettingsManager.basketDefaultPercent;
-                player.decks[21].Add(player.basket);   
+                player.decks[(int)CardCategory.Black].Add(player.basket);   
             }
             
             foreach(var savedLot in savedPlayer.lots)
