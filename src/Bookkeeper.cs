@@ -46,11 +46,11 @@ public class Bookkeeper
 
 	public static  QueueItem BookTaking (Card card)
 	{
-		QueueItem target = new QueueItem(QueueItemType.BookkeeperTaking, Player.currentPlayer, null);
-		target.card = card;
-		AddFullCardToDict(card, target.bookItems);
+		QueueItem books = new QueueItem(QueueItemType.BookkeeperTaking, Player.currentPlayer, null);
+		books.card = card;
+		AddFullCardToDict(card, books.bookItems);
 		// Null means nothing to book, so no bookkeeping step is queued.
-		return target.bookItems.Count > 0 ? target : null;
+		return books.bookItems.Count > 0 ? books : null;
 	}
 
 	public static  QueueItem BookRemoving (Card card)
