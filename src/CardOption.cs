@@ -43,8 +43,7 @@ public class CardOption
             string text;
             // An empty translation is returned as it is. Only a missing key gets the "#lang:title"
             // placeholder.
-            bool flag = !this._title.TryGetValue(Localization.currentLanguage, out text);
-            if (flag)
+            if (!this._title.TryGetValue(Localization.currentLanguage, out text))
             {
                 text = "#" + Localization.currentLanguage + ":title";
             }
@@ -85,8 +84,7 @@ public class CardOption
         {
             string text = null;
             // A missing entry gives an empty string, so logging stays silent.
-            bool flag = !this._logTaked.TryGetValue(Localization.currentLanguage, out text);
-            if (flag)
+            if (!this._logTaked.TryGetValue(Localization.currentLanguage, out text))
             {
                 text = string.Empty;
             }

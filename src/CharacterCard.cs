@@ -13,7 +13,7 @@ public class CharacterCard {
 	/// <summary>
 	/// -1 by default, which differs from an explicit mood of 0.
 	/// </summary>
-	public int mood = 0 - 1;
+	public int mood = -1;
 	public string dreamID = string.Empty;
 	public List<string> cardIDs = new List<string>();
 	public Dictionary<string, int> variables = new Dictionary<string, int>();

@@ -54,8 +54,7 @@ public class DelayedEvent
             string text = null;
             // A missing notification becomes an empty string, so callers can test Length instead
             // of null.
-            bool flag = !this._notification.TryGetValue(Localization.currentLanguage, out text);
-            if (flag)
+            if (!this._notification.TryGetValue(Localization.currentLanguage, out text))
             {
                 text = string.Empty;
             }
@@ -78,8 +77,7 @@ public class DelayedEvent
         get
         {
             string text = null;
-            bool flag = !this._log.TryGetValue(Localization.currentLanguage, out text);
-            if (flag)
+            if (!this._log.TryGetValue(Localization.currentLanguage, out text))
             {
                 text = string.Empty;
             }
@@ -93,7 +91,6 @@ public class DelayedEvent
     /// </summary>
     public DelayedEvent DeepCopy()
     {
-        DelayedEvent delayedEvent = base.MemberwiseClone() as DelayedEvent;
-        return delayedEvent;
+        return base.MemberwiseClone() as DelayedEvent;
     }
 }

@@ -196,8 +196,7 @@ public class Player : MonoBehaviour {
 					mood += card.bonusMood;
 				}
 			}
-			mood = Mathf.Clamp(mood, 0, SettingsManager.moodMax);
-			return mood;
+			return Mathf.Clamp(mood, 0, SettingsManager.moodMax);
 		}
 	}
 	
@@ -319,8 +318,8 @@ public class Player : MonoBehaviour {
 	/// <summary>
 	/// Works on a copy so the character template used as a source is never changed.
 	/// </summary>
-	public void SetupFromCharacterCard(CharacterCard characterCopy) {
-		CharacterCard character = characterCopy.Copy();
+	public void SetupFromCharacterCard(CharacterCard characterCard) {
+		CharacterCard character = characterCard.Copy();
 		SetupStats(character);
 		SetupDescription(character);
 		UpdateBalance();
@@ -376,13 +375,13 @@ public class Player : MonoBehaviour {
 		}
 		
 		foreach (string cardID in character.cardIDs) {
-			Card chip = CardsDeck.instance.GetCardByID(cardID);
-			if (chip == null) {
+			Card sourceCard = CardsDeck.instance.GetCardByID(cardID);
+			if (sourceCard == null) {
 				// Unknown card IDs fall back to an empty card so the start deck still gets an
 				// entry.
-				chip = CardsDeck.instance.GetEmptyCard();
+				sourceCard = CardsDeck.instance.GetEmptyCard();
 			}
-			Card card = chip.DeepCopy();
+			Card card = sourceCard.DeepCopy();
 			// Only the last delayed event is applied to a start card, and all others are
 			// discarded.
 			if (card.delayed.Count > 0) {
@@ -394,8 +393,7 @@ public class Player : MonoBehaviour {
 			// not through giveCache, which is cleared here.
 			for (int i = 0; i < card.upgrades.Count; i++) {
 				BusinessUpgrade upgrade = card.upgrades[i];
-				bool condition = this.ConditionStringToBool(upgrade.need);
-				if (condition) {
+				if (this.ConditionStringToBool(upgrade.need)) {
 					card.upgradeLevel += 1;
 					card.income = upgrade.income;
 					card.time = upgrade.time;
@@ -610,23 +608,23 @@ public class Player : MonoBehaviour {
 		if (removeDepends && !card.isStock) {
 			foreach (Card depended in this.cards) {
 				if (depended.targets.Length > 0 && !depended.isLoan) {
-					bool dependence = true;
+					bool independent = true;
 					List<string> giveArray = Helpers.SeparateString(card.give);
 					List<string> targetsArray = Helpers.SeparateString(depended.targets);
-					// Dependence here is true when NOT targeted; the card is removed when the flag
-					// ends false, i.e. when its targets name this card or one of its given vars.
-					dependence = !targetsArray.Contains(card.id);
+					// The card is removed when the flag ends false, i.e. when its targets name this
+					// card or one of its given vars.
+					independent = !targetsArray.Contains(card.id);
 					if (targetsArray.Count >= 1) {
 						foreach (string giveValue in giveArray) {
 							foreach (string target in targetsArray) {
 								if (target == giveValue) {
-									dependence = false;
+									independent = false;
 									break;
 								}
 							}
 						}
 					}
-					if (!dependence) {
+					if (!independent) {
 						this.RemoveCardWithID(depended.id, false, true);
 					}
 				}
@@ -729,7 +727,7 @@ public class Player : MonoBehaviour {
 		bool isOr = false;
 		List<bool> groups = new List<bool>();
 		StringBuilder group = new StringBuilder(32);
-		int definedGroup = 0;
+		int depth = 0;
 		conditionString = conditionString.Trim();
 		for (int i = 0; i < conditionString.Length; i++) {
 			char character = conditionString[i];
@@ -737,14 +735,14 @@ public class Player : MonoBehaviour {
 				case '(':
 					// Outer parentheses are not kept in the group text; inner ones are kept for
 					// the recursive call.
-					if (definedGroup > 0) {
+					if (depth > 0) {
 						group.Append(character);
 					}
-					definedGroup += 1;
+					depth += 1;
 					break;
 				case ')':
-					definedGroup -= 1;
-					if (definedGroup > 0) {
+					depth -= 1;
+					if (depth > 0) {
 						group.Append(character);
 					}
 					// A string that ends with ")" closes its last group here, as the default
@@ -760,7 +758,7 @@ public class Player : MonoBehaviour {
 					}
 					break;
 				case ',':
-					if (definedGroup == 0) {
+					if (depth == 0) {
 						haveGroups = true;
 						groups.Add(this.ConditionStringToBool(group.ToString(), checkForReadiness));
 						isOr = false;
@@ -770,7 +768,7 @@ public class Player : MonoBehaviour {
 					}
 					break;
 				case '/':
-					if (definedGroup == 0) {
+					if (depth == 0) {
 						haveGroups = true;
 						groups.Add(this.ConditionStringToBool(group.ToString(), checkForReadiness));
 						isOr = true;
@@ -792,7 +790,7 @@ public class Player : MonoBehaviour {
 			}
 		}
 		
-		if (haveGroups && isOr != false) {
+		if (haveGroups && isOr) {
 			effectCondition = false;
 			foreach (bool condition in groups) {
 				if (condition) {effectCondition = true;}
@@ -982,8 +980,6 @@ public class Player : MonoBehaviour {
 	/// realty refresh, then cashflow and history.
 	/// </summary>
 	public void MonthlyUpdate() {
-		var upgradeReady = true;
-
 		if (this.isWinner) {
 			SoundManager.instance.PlayMessage();
 			GameManager.instance.checkQueue = false;
@@ -1036,9 +1032,7 @@ public class Player : MonoBehaviour {
 		foreach (Card card in this.cards) {
 			if (card.upgradeLevel < card.upgrades.Count && !card.isBusinessInProcess) {
 				BusinessUpgrade upgrade = card.upgrades[card.upgradeLevel];
-				// upgradeReady is always true, so this is simply the upgrade condition.
-				bool condition = ConditionStringToBool(upgrade.need) == upgradeReady;
-				if (condition) {
+				if (ConditionStringToBool(upgrade.need)) {
 					if (upgrade.delay > 0) {
 						// Delay counts down only in months when the condition holds.
 						upgrade.delay--;
@@ -1278,7 +1272,7 @@ public class Player : MonoBehaviour {
 		int sumAllowed = 0;
 		for (int i = steps.Count - 1; i >= 0; i--) {
 			int sum = steps[i];
-			int monthlyMain = Helpers.MoneyCeil((float)sum / (float)years / 12, 1);
+			int monthlyMain = Helpers.MoneyCeil((float)sum / years / 12, 1);
 			int monthlyPercent = Helpers.MoneyCeil(sum * percent / 12, 1);
 			int monthlySum = monthlyMain + monthlyPercent;
 			if (cashflow > monthlySum) {
@@ -1483,7 +1477,7 @@ public class Player : MonoBehaviour {
 		moneyOp(lot.price);
 		lots.Remove(lot);
 		// Selling at or above the share set in settings raises mood.
-		if (!lot.isOpportunity && (float)lot.price / (float)-lot.card.price >= SettingsManager.salePercentForMood) {
+		if (!lot.isOpportunity && (float)lot.price / -lot.card.price >= SettingsManager.salePercentForMood) {
 			mood += SettingsManager.moodSale;
 		}
 		if (!lot.isOpportunity) {
@@ -1606,8 +1600,7 @@ public class Player : MonoBehaviour {
 	
 	public int GetCurrentMonth () {
 		// Integer division already floors, so the month is cellIndex divided by cells per month.
-		int month = (int)Mathf.Floor((float)(this.cellIndex/SettingsManager.cellsCountInMonth));
-		return month;
+		return this.cellIndex / SettingsManager.cellsCountInMonth;
 	}
 	
 	public bool isFirst {
