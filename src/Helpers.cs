@@ -44,9 +44,8 @@ public class Helpers
     {
         // Each declared enum name is one slot, so two names with the same value make that value
         // twice as likely.
-        System.Array A = System.Enum.GetValues(typeof(T));
-        T V = (T)A.GetValue(UnityEngine.Random.Range(0, A.Length));
-        return V;
+        System.Array values = System.Enum.GetValues(typeof(T));
+        return (T)values.GetValue(UnityEngine.Random.Range(0, values.Length));
     }
 
     /// <summary>
@@ -60,18 +59,18 @@ public class Helpers
         // An offsetFactor above zero widens only the upper end. Zero or below widens only the
         // lower end.
         int offsetValue = Mathf.CeilToInt(value * offsetFactor);
-        int minOffset = Mathf.CeilToInt(value * SettingsManager.blurOffsetMinMax);
-        int maxOffset = Mathf.CeilToInt(value * SettingsManager.blurOffsetMinMax);
+        int lowerOffset = Mathf.CeilToInt(value * SettingsManager.blurOffsetMinMax);
+        int upperOffset = Mathf.CeilToInt(value * SettingsManager.blurOffsetMinMax);
 
-        int lvalue = value - maxOffset;
-        int hvalue = value + minOffset;
+        int lvalue = value - lowerOffset;
+        int hvalue = value + upperOffset;
 
         if (randomize)
         {
             // The int overload of Random.Range excludes its max, so lvalue is at most value-1
             // unless the offset is 0, when Range(value, value) returns value.
-            lvalue = UnityEngine.Random.Range(value - maxOffset, value);
-            hvalue = UnityEngine.Random.Range(value, value + minOffset);
+            lvalue = UnityEngine.Random.Range(value - lowerOffset, value);
+            hvalue = UnityEngine.Random.Range(value, value + upperOffset);
         }
 
         if (offsetValue > 0)
@@ -135,7 +134,7 @@ public class Helpers
     /// </summary>
     private static float levelForMoney(float money, float factor = 1f)
     {
-        float level = (float)factor;
+        float level = factor;
         money = Mathf.Abs(money);
 
         if (money >= 100f) level *= 10f;
@@ -236,8 +235,7 @@ public class Helpers
     public static bool RandomBool(float likelihood = 0.5f)
     {
         // A likelihood of 0 or less never returns true.
-        bool result = UnityEngine.Random.value < likelihood;
-        return result;
+        return UnityEngine.Random.value < likelihood;
     }
 
     public static string StringFromResolution(Resolution resolution)
@@ -275,8 +273,7 @@ public class Helpers
         // if no devider in string, return string;
         if (deviderIndex < 0) return idWithRandomString;
 
-        string result = idWithRandomString.Substring(0, deviderIndex);
-        return result;
+        return idWithRandomString.Substring(0, deviderIndex);
     }
 
     public static string StringWithVars(string original, Dictionary<string, string> vars = null)
@@ -392,8 +389,7 @@ public class Helpers
     }
 
     public static long SafeLongAddition(long original, long op){
-        long result = original + op;
-        return result;
+        return original + op;
     }
 
     public static int SafeIntMultiply(int original, int op)

@@ -231,8 +231,8 @@ public class SettingsManager : MonoBehaviour {
 	{
 		for (int i = 0; i < jsonData.list.Count; i++)
 		{
-			string key = (string)jsonData.keys[i];
-			JSONObject jsonObj = (JSONObject)jsonData.list[i];
+			string key = jsonData.keys[i];
+			JSONObject jsonObj = jsonData.list[i];
 			// Keys named "comment" are skipped at every nesting level, since nested objects come
 			// back through this same method.
 			if (key == "comment")
@@ -473,7 +473,7 @@ public class SettingsManager : MonoBehaviour {
 				// Unmatched object values are flattened: their keys are read as if top-level, so
 				// grouping sections in the file does not change which statics they set. A later
 				// duplicate key overwrites an earlier one.
-				ParseSettingsFromJSONObject(jsonData.list[i] as JSONObject);
+				ParseSettingsFromJSONObject(jsonData.list[i]);
 			} else {
 				Debug.LogWarning("settings.json: unknown key '" + key + "'");
 			}
