@@ -78,9 +78,8 @@ public class CharacterView : MonoBehaviour
 
     public void Setup()
     {
-        // The local variable shadows the field, so the field is set via this.
-        GameObject _character = characters[characterIndex];
-        this._character = _character.GetComponent<Player>();
+        GameObject characterObject = characters[characterIndex];
+        this._character = characterObject.GetComponent<Player>();
         
         // An empty name defaults to "Player N", numbered from 1.
         if(this._character.title.Length == 0)
@@ -136,8 +135,8 @@ public class CharacterView : MonoBehaviour
 
     void SetupCardsList()
     {
-        GameObject _character = characters[characterIndex];
-        Player player = _character.GetComponent<Player>();
+        GameObject characterObject = characters[characterIndex];
+        Player player = characterObject.GetComponent<Player>();
 
         content.offsetMax = new Vector2(content.offsetMax.x, 0f);
 
@@ -165,14 +164,14 @@ public class CharacterView : MonoBehaviour
 
     void OutputCategotyView(string categoryText)
     {
-        GameObject go = Instantiate(categoryView) as GameObject;
+        GameObject go = Instantiate(categoryView);
         go.GetComponent<Text>().text = categoryText;
         AddViewInContent(go);
     }
 
     void OutputElementView(string elementText, long value, string unit, bool onlyTitle = false)
     {
-        GameObject go = Instantiate(elementView) as GameObject;
+        GameObject go = Instantiate(elementView);
         RectTransform rect = go.GetComponent<RectTransform>();
         string fullValue = string.Empty;
 
@@ -280,16 +279,16 @@ public class CharacterView : MonoBehaviour
 
     public void ChangeCharacter(bool prev)
     {
-        List<CharacterCard> characters = CardsDeck.instance.characterCards;
+        List<CharacterCard> characterCards = CardsDeck.instance.characterCards;
         // Starts at -1, so the first "next" picks card 0 and the first "previous" picks the last
         // card.
         characterIndexInDeck = characterIndexInDeck + (!prev ? 1 : -1);
-        if(characterIndexInDeck >= characters.Count)
+        if(characterIndexInDeck >= characterCards.Count)
             characterIndexInDeck = 0;
         else if(characterIndexInDeck < 0)
-            characterIndexInDeck = characters.Count - 1;
+            characterIndexInDeck = characterCards.Count - 1;
         
-        _character.SetupFromCharacterCard(characters[characterIndexInDeck]);
+        _character.SetupFromCharacterCard(characterCards[characterIndexInDeck]);
         Setup();
     }
 
@@ -331,8 +330,8 @@ public class CharacterView : MonoBehaviour
 
     public void RandomizeCharacter()
     {
-        GameObject _character = characters[characterIndex];
-        this._character = _character.GetComponent<Player>();
+        GameObject characterObject = characters[characterIndex];
+        this._character = characterObject.GetComponent<Player>();
 
         List<CharacterCard> characterCards = CardsDeck.instance.characterCards;
         int randomCharacterIndex = UnityEngine.Random.Range(0, characterCards.Count);

@@ -268,10 +268,8 @@ public class EducationView : MonoBehaviour {
         row.transform.GetChild(0).GetComponent<Text>().text = cards[i].title;
 
         // Adding delegate to row button.
-        int _i = i;
-        // The index is captured in a local so each row's listener keeps its own value.
         row.GetComponent<Button>().onClick.AddListener(delegate {
-            ListItemSelected(_i);
+            ListItemSelected(i);
         });
     }
 
