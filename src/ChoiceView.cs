@@ -171,10 +171,10 @@ public class ChoiceView : MonoBehaviour
                         if (isStudying3 && isStudying2 && isStudying1) {
                             UIManager.instance.educationView.Cancel();
                         } else {
-                            // The AI result is shifted by 15 to turn it into a button index 0..2.
-                            // This relies on the three education categories' enum values sitting
-                            // at 15, 16 and 17 in button order.
-                            Choose((int)AIManager.instance.ChooseEducationType(Player.currentPlayer) - 15);
+                            // The AI result is shifted by HighEducation to turn it into a button
+                            // index 0..2. This relies on the three education categories' enum
+                            // values following each other in button order.
+                            Choose((int)AIManager.instance.ChooseEducationType(Player.currentPlayer) - (int)CardCategory.HighEducation);
                         }
                     }
                     break;
@@ -193,13 +193,13 @@ public class ChoiceView : MonoBehaviour
             {
                     // The index is cast to IncomeType, and any non-stock value must share its name
                     // with a ChoiceType member, or Enum.Parse throws.
-                    IncomeType numType = (IncomeType)buttonIndex;
-                    if (numType == IncomeType.Stock) {
+                    IncomeType incomeType = (IncomeType)buttonIndex;
+                    if (incomeType == IncomeType.Stock) {
                         Hide();
                         Card card = CardsDeck.instance.GetRandomCardInCategory(CardCategory.Stock, Player.currentPlayer);
                         UIManager.instance.ShowEvent(card);
                     } else {
-                        ChoiceType newDialogType = (ChoiceType)System.Enum.Parse(typeof(ChoiceType), numType.ToString());
+                        ChoiceType newDialogType = (ChoiceType)System.Enum.Parse(typeof(ChoiceType), incomeType.ToString());
                         UIManager.instance.ShowChoice(newDialogType);
                     }
                     break;
@@ -226,8 +226,8 @@ public class ChoiceView : MonoBehaviour
                     // The category name is built from the dialog type plus the scale name. For
                     // example, Realty with index 1 gives the name of IncomeScale value 1 appended
                     // to "Realty", which must exist in CardCategory or Enum.Parse throws.
-                    IncomeScale numScale = (IncomeScale)buttonIndex;
-                    CardCategory category = (CardCategory)System.Enum.Parse(typeof(CardCategory), dialogType.ToString() + numScale.ToString());
+                    IncomeScale scale = (IncomeScale)buttonIndex;
+                    CardCategory category = (CardCategory)System.Enum.Parse(typeof(CardCategory), dialogType.ToString() + scale.ToString());
                     Hide();
                     UIManager.instance.ShowEvent(CardsDeck.instance.GetRandomCardInCategory(category, Player.currentPlayer));
                     break;
