@@ -63,8 +63,7 @@ public class SoundManager : MonoBehaviour {
 		{
 			if (clip is AudioClip)
 			{
-				AudioClip tmpSong = clip as AudioClip;
-				songs.Add(tmpSong);
+				songs.Add(clip as AudioClip);
 			}
 		}
 		// Fifteen sources are pre-created. getSource adds more on demand when all of them are
@@ -197,7 +196,7 @@ public class SoundManager : MonoBehaviour {
 		return source;
 	}
 
-	private void ReturnToSource(AudioSource source)
+	private void ReturnToPool(AudioSource source)
 	{
 		source.enabled = false;
 		poolSource.Add(source);
@@ -211,13 +210,13 @@ public class SoundManager : MonoBehaviour {
 		source.Play();
 		// The source returns to the pool after 0.5 s whether or not the clip has finished, so
 		// longer effects are cut off when the source is disabled.
-		StartCoroutine(DestroySoundSource(source));
+		StartCoroutine(ReturnToPoolLater(source));
 	}
 
-	IEnumerator DestroySoundSource(AudioSource source)
+	IEnumerator ReturnToPoolLater(AudioSource source)
 	{
 		yield return new WaitForSeconds(0.5f);
-		ReturnToSource(source);
+		ReturnToPool(source);
 	}
 
 	public void PlayClick()
