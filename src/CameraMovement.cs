@@ -10,7 +10,7 @@ public class CameraMovement : MonoBehaviour
     Vector3 endMarker;
     float startTime;
     float journeyLength;
-    public static bool super;
+    public static bool updateStateOnArrival;
 
     float scrollSpeed;
 
@@ -62,8 +62,8 @@ public class CameraMovement : MonoBehaviour
     /// </summary>
     public void UpdateCameraSettings(float resWidth, float resHeight)
     {
-        float zDistance = Camera.main.orthographicSize;
-        float horzSize = zDistance * resWidth / resHeight;
+        float vertSize = Camera.main.orthographicSize;
+        float horzSize = vertSize * resWidth / resHeight;
 
         boundary = new Boundary();
         if (horzSize < boardCollider.size.x/2)
@@ -72,10 +72,10 @@ public class CameraMovement : MonoBehaviour
             boundary.xMax = boardCollider.size.x / 2 - horzSize;
         }
 
-        if (zDistance < boardCollider.size.y / 2)
+        if (vertSize < boardCollider.size.y / 2)
         {
-            boundary.yMin = zDistance - boardCollider.size.y / 2;
-            boundary.yMax = boardCollider.size.y / 2-zDistance;
+            boundary.yMin = vertSize - boardCollider.size.y / 2;
+            boundary.yMax = boardCollider.size.y / 2-vertSize;
         }
 
         // Re-clamps the current position against the new bounds.
@@ -101,12 +101,12 @@ public class CameraMovement : MonoBehaviour
 
             // Once within endPointShift of the target on both axes, UpdateState runs once and the
             // static flag is cleared.
-            if(super)
+            if(updateStateOnArrival)
             {
                 if (_transform.position.x >= endMarker.x - endPointShift && _transform.position.x < endMarker.x + endPointShift &&
                     _transform.position.y >= endMarker.y - endPointShift && _transform.position.y < endMarker.y + endPointShift)
                 {
-                    super = false;
+                    updateStateOnArrival = false;
                     UIManager.instance.UpdateState();
                 }
             }
@@ -239,8 +239,8 @@ public class CameraMovement : MonoBehaviour
     {
         if (dragging)
         {
-            Vector3 curpPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, screenPoint.z);
-            Vector3 curPosition = Camera.main.ScreenToWorldPoint(curpPos) + offset;
+            Vector3 screenPosition = new Vector3(Input.mousePosition.x, Input.mousePosition.y, screenPoint.z);
+            Vector3 curPosition = Camera.main.ScreenToWorldPoint(screenPosition) + offset;
             _transform.position = CameraFixedPosition(curPosition);
         }
     }

@@ -42,7 +42,7 @@ public class DebugView : MonoBehaviour
         StringBuilder statusString = new StringBuilder();
         statusString.AppendLine("UIState = " + UIManager.instance.state);
         statusString.AppendLine("GameState = " + GameManager.instance.state);
-        statusString.AppendLine("Camera.super = " + CameraMovement.super);
+        statusString.AppendLine("Camera.super = " + CameraMovement.updateStateOnArrival);
         statusString.AppendLine(IssueReporter.GetDebugForPlayer());
         debugText.text = statusString.ToString();
     }

@@ -137,7 +137,7 @@ public class GameManager : MonoBehaviour {
 		UIManager.instance.balanceView.UpdateUI(BalanceState.Undefined);
 		boardCells[player.cellIndex].GetComponent<BoardCell>().TurnLight(true);
 		UIManager.instance.ShowTurnMessage(player.title);
-		CameraMovement.super = true;
+		CameraMovement.updateStateOnArrival = true;
 		GetComponent<CameraMovement>().MoveTo(currentPlayer.transform.localPosition);
 		UIManager.instance.UpdateState();
 		checkQueue = true;
