@@ -135,8 +135,8 @@ public class BankView : MonoBehaviour
 	{
 		depositTab.GetComponent<Button>().colors = (tab == BankTab.Deposit) ? tabColorsSelected : tabColorsNormal;
 		creditTab.GetComponent<Button>().colors = (tab == BankTab.Loan) ? tabColorsSelected : tabColorsNormal;
-		panelDeposit.gameObject.SetActive((tab == BankTab.Deposit) ? true : false);
-		panelLoan.gameObject.SetActive((tab == BankTab.Loan) ? true : false);
+		panelDeposit.gameObject.SetActive(tab == BankTab.Deposit);
+		panelLoan.gameObject.SetActive(tab == BankTab.Loan);
 
 		if (tab == BankTab.Loan)
 		{
@@ -193,11 +193,11 @@ public class BankView : MonoBehaviour
 				loanNewView.Setup(null);
 			}
 
-			foreach (Card card2 in Player.currentPlayer.decks[(int)CardCategory.Loan])
+			foreach (Card loanCard in Player.currentPlayer.decks[(int)CardCategory.Loan])
 			{
 				var go = GameObject.Instantiate<GameObject>(loanItemViewPrefab);
 				go.transform.SetParent(contentLoan, false);
-				go.GetComponent<LoanItemView>().Setup(card2);
+				go.GetComponent<LoanItemView>().Setup(loanCard);
 			}
 		}
 		else if (tab == BankTab.Deposit)
@@ -217,17 +217,17 @@ public class BankView : MonoBehaviour
 			// list row.
 			depositShortView.Setup(0);
 
-			foreach (Card card2 in Player.currentPlayer.decks[(int)CardCategory.Deposit])
+			foreach (Card depositCard in Player.currentPlayer.decks[(int)CardCategory.Deposit])
 			{
 				// The base short and long deposit cards are skipped; only opened deposits get
 				// rows.
-				if (card2.id == "@deposit_short" || card2.id == "@deposit_long")
+				if (depositCard.id == "@deposit_short" || depositCard.id == "@deposit_long")
 				{
 					continue;
 				}
 				var go = GameObject.Instantiate<GameObject>(depositLongViewPrefab);
 				go.transform.SetParent(contentDeposit, false);
-				go.GetComponent<DepositLongView>().Setup(card2);
+				go.GetComponent<DepositLongView>().Setup(depositCard);
 				go.SetActive(true);
 			}
 			// новый вклад
