@@ -116,8 +116,8 @@ public class BookkeeperView : MonoBehaviour
 		go.transform.SetParent(content.transform, false);
 		string title = "?";
 		string suffix = Localization.units.currency;
-		// Price rows are set up with clear false; the other rows keep clear true.
-		bool clear = true;
+		// Price rows are set up without a sign; the other rows keep it.
+		bool sign = true;
 		if (target == BalanceState.Income)
 		{
 			title = Localization.StringForKey("book_income");
@@ -125,7 +125,7 @@ public class BookkeeperView : MonoBehaviour
 			title = Localization.StringForKey("book_expense");
 		} else if (target == BalanceState.Active || target == BalanceState.Passive) {
 			title = Localization.StringForKey ("book_price");
-			clear = false;
+			sign = false;
 		} else if (target == BalanceState.Time) {
 			title = Localization.StringForKey("book_time");
 			suffix = Localization.units.time;
@@ -137,7 +137,7 @@ public class BookkeeperView : MonoBehaviour
 			go.GetComponent<Draggable>().enabled = false;
 		}
 		TitleAndValueRow row = go.GetComponent<TitleAndValueRow>();
-		row.Setup(title, number, suffix, clear, false);
+		row.Setup(title, number, suffix, sign, false);
 		rows.Add(go);
 	}
 

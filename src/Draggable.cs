@@ -76,8 +76,8 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             Vector3 PointerPosition = camMain.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
             // Adds the grab offset so the element keeps its position relative to the pointer.
             transform.position = new Vector3(PointerPosition.x, PointerPosition.y, 0f) + offset;
-            // ExitLimits is true when inside the bounds, so false means outside: revert to last.
-            if (!ExitLimits())
+            // False means outside the bounds: revert to last.
+            if (!InsideLimits())
                 transform.position = last;
         }
 
@@ -92,7 +92,7 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 	/// <summary>
 	/// True when the element's position lies inside boundsTransform.
 	/// </summary>
-	private bool ExitLimits() {
+	private bool InsideLimits() {
 		return RectTransformUtility.RectangleContainsScreenPoint (boundsTransform, camMain.WorldToScreenPoint(transform.position), camMain);
 	}
 
@@ -112,7 +112,7 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     /// </summary>
     private void Update()
     {
-        if (boundsTransform != null && !ExitLimits())
+        if (boundsTransform != null && !InsideLimits())
         {
             timeReturn += Time.deltaTime;
             if (timeReturn >= 2)

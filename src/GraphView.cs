@@ -87,7 +87,7 @@ public class GraphView : MonoBehaviour {
 
         // The offset is the lowest label in step units, rounded up. Example: a bottom of 50 with a
         // step of 20 gives 3, so labels start at 60, and the points are drawn from there too.
-        stepYOffset = Mathf.CeilToInt((float)bottom / (float)stepYSize);
+        stepYOffset = Mathf.CeilToInt((float)bottom / stepYSize);
         bottom = stepYOffset * stepYSize;
 
 
@@ -100,7 +100,7 @@ public class GraphView : MonoBehaviour {
 
             // Labels are shown as a percentage of the series' second value, baseValue, which is
             // read before any padding or trimming.
-            if (percents) number = (long)((float)number / (float)baseValue * 100f);
+            if (percents) number = (long)((float)number / baseValue * 100f);
 
             yPointer.GetComponent<Text>().text = string.Format("{0:n0}", number);
 
@@ -121,12 +121,12 @@ public class GraphView : MonoBehaviour {
 
             // Segment i ends at this point and starts at the previous one; both are measured from
             // bottom.
-            long plusValue = intData[intData.Count - (stepXCount - i)] - bottom;
-            long value = plusValue;
-            if ((intData.Count - (stepXCount - i)) > 0) value = intData[intData.Count - (stepXCount - i + 1)] - bottom;
+            long toValue = intData[intData.Count - (stepXCount - i)] - bottom;
+            long fromValue = toValue;
+            if ((intData.Count - (stepXCount - i)) > 0) fromValue = intData[intData.Count - (stepXCount - i + 1)] - bottom;
 
-            float from = content.rect.size.y * value / height;
-            float to = content.rect.size.y * plusValue / height;
+            float from = content.rect.size.y * fromValue / height;
+            float to = content.rect.size.y * toValue / height;
 
             float growth = to - from;
             // The length of the segment comes from Pythagoras: one X step across and the height

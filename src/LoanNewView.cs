@@ -130,22 +130,22 @@ public class LoanNewView : MonoBehaviour {
         var vars = new Dictionary<string, string>() { 
             {"duration", yearsSlider.value + "\u00A0" + Localization.units.yearForValue((int)yearsSlider.value)},
             {"percent", string.Format("{0:p1}", percent)},
-            {"monthlyMain", string.Format("{0:n0}", Helpers.MoneyCeil((float)sumValue / yearsSlider.value / 12f)) + "\u00A0" + Localization.units.monthPrice},
-            {"monthlyPercent", string.Format("{0:n0}", Helpers.MoneyCeil((float)(sumValue * percent) / 12f)) + "\u00A0" + Localization.units.monthPrice},
+            {"monthlyMain", string.Format("{0:n0}", Helpers.MoneyCeil(sumValue / yearsSlider.value / 12f)) + "\u00A0" + Localization.units.monthPrice},
+            {"monthlyPercent", string.Format("{0:n0}", Helpers.MoneyCeil(sumValue * percent / 12f)) + "\u00A0" + Localization.units.monthPrice},
         };
 
         years.text = Helpers.StringWithVars(Localization.StringForKey("bank_loanNewDuration"), vars);
         description.text = Helpers.StringWithVars(Localization.StringForKey("bank_loanNewInfo"), vars);
 
-        bool sumOK = sumValue >= minAllowedSums[(int)yearsSlider.value];
-        bool sumOK2 = sumValue <= maxAllowedSums[(int)yearsSlider.value];
+        bool sumAboveMin = sumValue >= minAllowedSums[(int)yearsSlider.value];
+        bool sumBelowMax = sumValue <= maxAllowedSums[(int)yearsSlider.value];
 
         // card.time is stored negative; a card loan is only allowed once the player's time reaches
         // its required amount.
         int time = Mathf.Clamp(Player.currentPlayer.time, 0, 999);
-        bool periodEnd = card == null ? true : (time >= -card.time);
+        bool enoughTime = card == null || time >= -card.time;
 
-        checkoutButton.interactable = !sumOK || !sumOK2 ? false : periodEnd;
+        checkoutButton.interactable = sumAboveMin && sumBelowMax && enoughTime;
 
         checkoutText.text = Localization.StringForKey(checkoutButton.interactable ? "bank_loanSubmit" : "bank_loanRejected");
         var hintButton = checkoutButton.GetComponent<HintBubble>();

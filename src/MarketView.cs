@@ -39,10 +39,10 @@ public class MarketView : MonoBehaviour {
             // Lots in transit are left off the list.
             if (lot.onTransit) continue;
 
-            var prefab = Instantiate(rowPrefab);
-            var row = prefab.GetComponent<MarketRow>();
+            var rowObject = Instantiate(rowPrefab);
+            var row = rowObject.GetComponent<MarketRow>();
             row.Setup(lot);
-            prefab.transform.SetParent(content, false);
+            rowObject.transform.SetParent(content, false);
         }
 
         content.offsetMax = new Vector2(content.offsetMax.x, 0);
