@@ -22,14 +22,14 @@ public class EventMonth : EventAbstract
 		
 
         //проверить на событие работы
-        if (Player.currentPlayer.decks[2].Count > 0)
+        if (Player.currentPlayer.decks[(int)CardCategory.Work].Count > 0)
         {
-            // Month events are counted only while decks[2] holds a work card.
+            // Month events are counted only while the player holds a work card.
             Player.currentPlayer.kLastActionWork++;
             Debug.Log("счетчик = " + Player.currentPlayer.kLastActionWork);
             // Only the first work card sets the interval; with actionInterval 3 the event fires
             // from the third counted month on, since this method never resets the counter.
-            var work = Player.currentPlayer.decks[2].First();
+            var work = Player.currentPlayer.decks[(int)CardCategory.Work].First();
 
             if (Player.currentPlayer.kLastActionWork >= work.actionInterval)
             {
