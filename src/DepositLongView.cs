@@ -35,7 +35,7 @@ public class DepositLongView : MonoBehaviour
     {
         card = _card;
 
-        minusButton.gameObject.SetActive(!(card == null));
+        minusButton.gameObject.SetActive(card != null);
         plusButton.gameObject.SetActive(card == null);
         sumField.gameObject.SetActive(card == null);
 

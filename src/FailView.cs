@@ -49,7 +49,7 @@ public class FailView : MonoBehaviour
 	{
 		// The repaid amount is clamped to between zero and totalSum. For example, a debt of 500
 		// with money now at -200 gives closed 300 and remaining 200.
-		closedSum = (long)Mathf.Clamp((float)(totalSum + Player.currentPlayer.money), 0, (float)totalSum);
+		closedSum = (long)Mathf.Clamp(totalSum + Player.currentPlayer.money, 0, totalSum);
 		remainSum = totalSum - closedSum;
 		
 		totalSumLabel.text = totalSum.ToString("N0") + "\u00a0" + Localization.units.currency;

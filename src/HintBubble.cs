@@ -83,8 +83,8 @@ public class HintBubble : MonoBehaviour {
         }
         
         // An empty text hides its line.
-        titleText.gameObject.SetActive(titleText.text.Length > 0 ? true : false);
-        descriptionText.gameObject.SetActive(descriptionText.text.Length > 0 ? true : false);
+        titleText.gameObject.SetActive(titleText.text.Length > 0);
+        descriptionText.gameObject.SetActive(descriptionText.text.Length > 0);
     }
 
     void OnMouseExit(BaseEventData baseEvent)

@@ -17,7 +17,7 @@ public partial class PlayersCountView
         {
             if (playerTypes[i] != PlayerButtonChoice.Empty)
             {
-                var playerCopy = (GameObject)GameManager.instance.GetInstantiatedPlayer();
+                var playerCopy = GameManager.instance.GetInstantiatedPlayer();
                 playerCopy.SetActive(false);
                 players.Add(playerCopy);
 
