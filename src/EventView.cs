@@ -326,11 +326,11 @@ public class EventView : MonoBehaviour
 				{
 					if (bonus > 0)
 					{
-						unit = "(+" + Helpers.MoneyCeil(income * bonus, (float)1).ToString("N0") + ") " + unit;
+						unit = "(+" + Helpers.MoneyCeil(income * bonus, 1f).ToString("N0") + ") " + unit;
 					}
 					if (bonus < 0)
 					{
-						unit = "(" + Helpers.MoneyCeil(income * bonus, (float)1).ToString("N0") + ") " + unit;
+						unit = "(" + Helpers.MoneyCeil(income * bonus, 1f).ToString("N0") + ") " + unit;
 					}
 					if (card.isRealty)
 					{
@@ -387,23 +387,23 @@ public class EventView : MonoBehaviour
             {
                 if (hasBusinessPlan)
                 {
-                    double svgROIDouble = ((float)(income * 12) / (float)-card.price);
-                    svgROIDouble = Math.Round(svgROIDouble, 1);
-                    string svgROI = "";
+                    double roi = ((float)(income * 12) / -card.price);
+                    roi = Math.Round(roi, 1);
+                    string bonusROIText = "";
                     if (bonus != 0)
                     {
-                        double bonusROIDouble = ((float)(Helpers.MoneyCeil(income * bonus, (float)1) * 12) / (float)-card.price);
+                        double bonusROIDouble = ((float)(Helpers.MoneyCeil(income * bonus, 1f) * 12) / -card.price);
                         bonusROIDouble = Math.Round(bonusROIDouble, 1);
                         if (bonus > 0 && bonusROIDouble != 0f)
                         {
-                            svgROI = "(+" + bonusROIDouble.ToString("P0") + ")";
+                            bonusROIText = "(+" + bonusROIDouble.ToString("P0") + ")";
                         }
                         if (bonus < 0 && bonusROIDouble != 0f)
                         {
-                            svgROI = "(" + bonusROIDouble.ToString("P0") + ")";
+                            bonusROIText = "(" + bonusROIDouble.ToString("P0") + ")";
                         }
                     }
-                    OutputElementView(Localization.StringForKey("card_roi"), svgROIDouble.ToString("P0"), svgROI);
+                    OutputElementView(Localization.StringForKey("card_roi"), roi.ToString("P0"), bonusROIText);
                 }
             }
 
@@ -413,26 +413,26 @@ public class EventView : MonoBehaviour
                 {
                     // Hourly income uses whole-number truncation. For example, 250 income with
                     // time -3 gives 83.
-                    int hourlyIncomeInt = (int)((float)income / (float)(-card.time));
-                    int bonusHourlyIncomeInt = (int)((float)Helpers.MoneyCeil(income * bonus, (float)1) / (float)(-card.time));
-                    string svgHourlyIncome = Localization.units.hourPrice;
+                    int hourlyIncomeInt = (int)((float)income / -card.time);
+                    int bonusHourlyIncomeInt = (int)((float)Helpers.MoneyCeil(income * bonus, 1f) / -card.time);
+                    string hourlyIncomeUnit = Localization.units.hourPrice;
                     if (bonus > 0)
                     {
-                        svgHourlyIncome = "(+" + bonusHourlyIncomeInt.ToString("N0") + ") " + svgHourlyIncome;
+                        hourlyIncomeUnit = "(+" + bonusHourlyIncomeInt.ToString("N0") + ") " + hourlyIncomeUnit;
                     }
                     if (bonus < 0)
                     {
-                        svgHourlyIncome = "(" + bonusHourlyIncomeInt.ToString("N0") + ") " + svgHourlyIncome;
+                        hourlyIncomeUnit = "(" + bonusHourlyIncomeInt.ToString("N0") + ") " + hourlyIncomeUnit;
                     }
-                    OutputElementView(Localization.StringForKey("card_hourPrice"), hourlyIncomeInt, svgHourlyIncome);
+                    OutputElementView(Localization.StringForKey("card_hourPrice"), hourlyIncomeInt, hourlyIncomeUnit);
                 }
             }
 
         }
 
 		// Negative player time counts as zero, so any time cost then fails the check.
-		int minTime = Mathf.Clamp(Player.currentPlayer.time, 0, 999);
-		bool timeEnough = (minTime >= -card.time);
+		int freeTime = Mathf.Clamp(Player.currentPlayer.time, 0, 999);
+		bool timeEnough = (freeTime >= -card.time);
 		bool moneyEnough = (Player.currentPlayer.money >= -card.price);
 		bool canTakeLoanForCard = Player.currentPlayer.canTakeLoanForCard(card);
 
@@ -710,33 +710,33 @@ public class EventView : MonoBehaviour
 		RectTransform rect = row.GetComponent<RectTransform>();
 		rect.SetParent(content, false);
 		
-		Text title = rect.GetChild(0).GetComponent<Text>();
-		Text optionValue = rect.GetChild(1).GetComponent<Text>();
-		title.text = elementText;
+		Text titleText = rect.GetChild(0).GetComponent<Text>();
+		Text valueText = rect.GetChild(1).GetComponent<Text>();
+		titleText.text = elementText;
 
 		if (onlyTitle)
 		{
-			optionValue.text = string.Empty;
+			valueText.text = string.Empty;
 		}
 		else
 		{
-			optionValue.text = value;
+			valueText.text = value;
 			if ((unit != string.Empty) && (unit != null))
 			{
-				optionValue.text += " " + unit;
+				valueText.text += " " + unit;
 			}
 		}
-		return optionValue;
+		return valueText;
 	}
 
 	public void StockCountChanged()
 	{
 		int.TryParse(this.stockCountField.text, out this.stockCount);
 		// Caps the count at what the player can afford. With a zero price the cap is zero.
-		int money = stockPrice == 0 ? 0 : (int)(Player.currentPlayer.money / -stockPrice);
-		if (stockCount > money)
+		int maxCount = stockPrice == 0 ? 0 : (int)(Player.currentPlayer.money / -stockPrice);
+		if (stockCount > maxCount)
 		{
-			stockCount = money;
+			stockCount = maxCount;
 			stockCountField.text = stockCount.ToString();
 		}
 		
