@@ -468,40 +468,40 @@ public class CardView : MonoBehaviour
         // value.
         if (card.income < 0)
         {
-            string description = Localization.units.currency;
+            string unit = Localization.units.currency;
             if (playerBonusForCard > 0)
-                description = "(+" + string.Format("{0:n0}", -card.income * playerBonusForCard) + ") " + description;
+                unit = "(+" + string.Format("{0:n0}", -card.income * playerBonusForCard) + ") " + unit;
             if (playerBonusForCard < 0)
-                description = "(" + string.Format("{0:n0}", -card.income * playerBonusForCard) + ") " + description;
+                unit = "(" + string.Format("{0:n0}", -card.income * playerBonusForCard) + ") " + unit;
 
-            OutputProperty(_content, Localization.StringForKey("card_expense"), card.income, description);
+            OutputProperty(_content, Localization.StringForKey("card_expense"), card.income, unit);
         }
         else if (income > 0)
         {
-            string description = Localization.units.currency;
+            string unit = Localization.units.currency;
 
             // Without a business plan, a predictable business-in-process shows blurred income and
             // the bonus as a percent, not an amount.
             if (card.isBusinessInProcess && !Player.currentPlayer.hasBusinessPlan() && card.predictable)
             {
                 if (playerBonusForCard > 0)
-                    description = "(+" + string.Format("{0:p0}", playerBonusForCard) + ") " + description;
+                    unit = "(+" + string.Format("{0:p0}", playerBonusForCard) + ") " + unit;
                 if (playerBonusForCard < 0)
-                    description = "(" + string.Format("{0:p0}", playerBonusForCard) + ") " + description;
+                    unit = "(" + string.Format("{0:p0}", playerBonusForCard) + ") " + unit;
                 
-                OutputProperty(_content, Localization.StringForKey("card_income"), Helpers.BlurStringFromInt(income,false,SettingsManager.blurOffsetEmotional), description);
+                OutputProperty(_content, Localization.StringForKey("card_income"), Helpers.BlurStringFromInt(income,false,SettingsManager.blurOffsetEmotional), unit);
             }
             else
             {
                 if (playerBonusForCard > 0)
-                    description = "(+" + string.Format("{0:n0}", Helpers.MoneyCeil(income * playerBonusForCard, 1f)) + ") " + description;
+                    unit = "(+" + string.Format("{0:n0}", Helpers.MoneyCeil(income * playerBonusForCard, 1f)) + ") " + unit;
                 if (playerBonusForCard < 0)
-                    description = "(" + string.Format("{0:n0}", Helpers.MoneyCeil(income * playerBonusForCard, 1f)) + ") " + description;
+                    unit = "(" + string.Format("{0:n0}", Helpers.MoneyCeil(income * playerBonusForCard, 1f)) + ") " + unit;
                 
                 if (card.isRealty)
-                    OutputProperty(_content, Localization.StringForKey("card_income"), card.incomeWithBonus, description);
+                    OutputProperty(_content, Localization.StringForKey("card_income"), card.incomeWithBonus, unit);
                 else
-                    OutputProperty(_content, Localization.StringForKey("card_income"), income, description);
+                    OutputProperty(_content, Localization.StringForKey("card_income"), income, unit);
             }
         }
 
@@ -542,33 +542,33 @@ public class CardView : MonoBehaviour
         {
             // Annual return on price, rounded to one decimal: income 500, price -10000 gives
             // 500*12/10000 = 0.6, shown as 60%.
-            double income_with_price = (float)(income * 12) / (float)(-card.price);
-            income_with_price = Math.Round(income_with_price, 1);
-            string roiDeta = string.Empty;
+            double roi = (float)(income * 12) / -card.price;
+            roi = Math.Round(roi, 1);
+            string bonusROIText = string.Empty;
             if (playerBonusForCard != 0)
             {
-                double incomePlayer = (float)(Helpers.MoneyCeil(income * playerBonusForCard, 1f) * 12) / (float)(-card.price);
-                incomePlayer = Math.Round(incomePlayer, 1);
-                if (playerBonusForCard > 0 && incomePlayer != 0)
-                    roiDeta = "(+" + string.Format("{0:p0}", incomePlayer) + ")";
-                if (playerBonusForCard < 0 && incomePlayer != 0)
-                    roiDeta = "(" + string.Format("{0:p0}", incomePlayer) + ")";
+                double bonusROI = (float)(Helpers.MoneyCeil(income * playerBonusForCard, 1f) * 12) / -card.price;
+                bonusROI = Math.Round(bonusROI, 1);
+                if (playerBonusForCard > 0 && bonusROI != 0)
+                    bonusROIText = "(+" + string.Format("{0:p0}", bonusROI) + ")";
+                if (playerBonusForCard < 0 && bonusROI != 0)
+                    bonusROIText = "(" + string.Format("{0:p0}", bonusROI) + ")";
             }
-            OutputProperty(_content, Localization.StringForKey("card_roi"), string.Format("{0:p0}", income_with_price), roiDeta);
+            OutputProperty(_content, Localization.StringForKey("card_roi"), string.Format("{0:p0}", roi), bonusROIText);
         }
 
         if (card.isBusiness && income > 0 && card.time < 0 && openInfo)
         {
             // Money per hour of time spent, truncated: income 500, time -20 gives 25.
-            int timePrice = (int)((float)income / (float)(-card.time));
-            int timePricePlayer = (int)((float)Helpers.MoneyCeil(income * playerBonusForCard, 1f) / (float)(-card.time));
-            string description = Localization.units.hourPrice;
+            int timePrice = (int)((float)income / -card.time);
+            int timePricePlayer = (int)((float)Helpers.MoneyCeil(income * playerBonusForCard, 1f) / -card.time);
+            string unit = Localization.units.hourPrice;
             if (playerBonusForCard > 0)
-                description = "(+" + string.Format("{0:n0}", timePricePlayer) + ") " + description;
+                unit = "(+" + string.Format("{0:n0}", timePricePlayer) + ") " + unit;
             if (playerBonusForCard < 0)
-                description = "(" + string.Format("{0:n0}", timePricePlayer) + ") " + description;
+                unit = "(" + string.Format("{0:n0}", timePricePlayer) + ") " + unit;
             
-            OutputProperty(_content, Localization.StringForKey("card_hourPrice"), timePrice, description);
+            OutputProperty(_content, Localization.StringForKey("card_hourPrice"), timePrice, unit);
         }
     }
 
@@ -579,7 +579,7 @@ public class CardView : MonoBehaviour
 
     void OutputProperty(RectTransform _content, string elementText, string value, string unit, bool onlyTitle = false)
     {
-        GameObject valueObject = Instantiate(rowPrefab) as GameObject;
+        GameObject valueObject = Instantiate(rowPrefab);
         RectTransform valueRect = valueObject.GetComponent<RectTransform>();
         string fullValue = string.Empty;
 
