@@ -129,8 +129,8 @@ public class BalanceView : MonoBehaviour
 		{
 			// The scroll area is wider on handheld devices while removing, 48 rather than 8, to
 			// leave room for dragging.
-			int bonusRetinaOffset = (UIManager.instance.bookKeeper.isRemoving ? 48 : 8);
-			scrollRect.sizeDelta = new Vector2(bonusRetinaOffset, scrollRect.sizeDelta.y);
+			int scrollWidth = (UIManager.instance.bookKeeper.isRemoving ? 48 : 8);
+			scrollRect.sizeDelta = new Vector2(scrollWidth, scrollRect.sizeDelta.y);
 		}
 	}
 
@@ -192,10 +192,10 @@ public class BalanceView : MonoBehaviour
 		{
 			// "^R" is a colour tag that RichStrFromTaggedStr turns into rich text; negative
 			// cashflow is shown this way.
-			var sprt = Localization.RichStrFromTaggedStr("^R" + Localization.StringForKey("balance_cashflow"));
+			var cashflowTitle = Localization.RichStrFromTaggedStr("^R" + Localization.StringForKey("balance_cashflow"));
 			var rowValue = Localization.RichStrFromTaggedStr("^R" + string.Format("{0:n0}", player.cashflow));
 			var curreny = Localization.RichStrFromTaggedStr("^R" + Localization.units.currency);
-			OutputElementRow(sprt, rowValue, curreny);
+			OutputElementRow(cashflowTitle, rowValue, curreny);
 		}
 		else
 		{
@@ -353,19 +353,19 @@ public class BalanceView : MonoBehaviour
 		{
 			int timeBonus = player.TimeBonusByMood();
 			{
-				int temp = player.time;
+				int freeTime = player.time;
 				if (tempItems.ContainsKey(state))
 				{
-					temp += tempItems[state];
+					freeTime += tempItems[state];
 				}
 				// Free time never goes below 0. If the player is short of time, counting the held
 				// card, the signed total is shown again as time needed.
 				OutputElementRow(Localization.StringForKey("balance_timeFree") + ":",
-				                 Mathf.Clamp(temp, 0, int.MaxValue), Localization.units.time);
-				if (temp < 0)
+				                 Mathf.Clamp(freeTime, 0, int.MaxValue), Localization.units.time);
+				if (freeTime < 0)
 				{
 					OutputElementRow(Localization.StringForKey("balance_timeNeed") + ":",
-					                 temp, Localization.units.time);
+					                 freeTime, Localization.units.time);
 				}
 				OutputCategoryRow(Localization.StringForKey("balance_timeActive"));
 				activeCards.Sort(delegate (Card a, Card b)
@@ -583,7 +583,7 @@ public class BalanceView : MonoBehaviour
 	{
 		GameObject newRow = PoolObjects.instance.GetObject("headerView");
 		newRow.GetComponent<Text>().text = headerText;
-		RectTransform rectNewRow = (RectTransform) newRow.GetComponent<RectTransform>();
+		RectTransform rectNewRow = newRow.GetComponent<RectTransform>();
 		rectNewRow.SetParent(content, false);
 	}
 
@@ -591,7 +591,7 @@ public class BalanceView : MonoBehaviour
 	{
 		GameObject newRow = PoolObjects.instance.GetObject("categoryView");
 		newRow.GetComponent<Text>().text = categoryText;
-		RectTransform rectNewRow = (RectTransform) newRow.GetComponent<RectTransform>();
+		RectTransform rectNewRow = newRow.GetComponent<RectTransform>();
 		rectNewRow.SetParent(content, false);
 	}
 
@@ -605,7 +605,7 @@ public class BalanceView : MonoBehaviour
 		GameObject newRow = PoolObjects.instance.GetObject("elementView");
 		newRow.GetComponent<BalanceRow>().openCard = openCard;
 		newRow.GetComponent<BalanceRow>().balanceSheet = state;
-		RectTransform rectNewRow = (RectTransform) newRow.GetComponent<RectTransform>();
+		RectTransform rectNewRow = newRow.GetComponent<RectTransform>();
 
 		string formattedValue = string.Empty;
 
