@@ -504,7 +504,7 @@ public class Player : MonoBehaviour {
 			decks[(int)card.category].Add(card);
 		}
 		if (card.targets.Length > 0 && card.stockTrend != StockTrend.None) {
-			StockManager.instance.AdventureTime(card.targets, card.stockTrend, card.stockTrendFactor);
+			StockManager.instance.StartTrend(card.targets, card.stockTrend, card.stockTrendFactor);
 		}
 		// Salary and business bonuses are added to the cards already held, and only to those;
 		// cards taken later do not get them here.
@@ -1123,7 +1123,7 @@ public class Player : MonoBehaviour {
 							Notificate(newCard.title, Helpers.StringWithVars(delayed.notification, Helpers.VarsDictWithCard(newCard).MergeLeft(varsDict)));
 						}
 						if (delayed.targets.Length > 0 && delayed.trend != StockTrend.None) {
-							StockManager.instance.AdventureTime(delayed.targets, delayed.trend, delayed.trendFactor);
+							StockManager.instance.StartTrend(delayed.targets, delayed.trend, delayed.trendFactor);
 						}
 					}
 				}

@@ -74,7 +74,7 @@ public class StockManager : MonoBehaviour {
 	/// Sets a trend on each named stock for some months. A factor of 0 or less draws one from the
 	/// settings' range.
 	/// </summary>
-	public void AdventureTime(string targets, StockTrend trend, float factor) {
+	public void StartTrend(string targets, StockTrend trend, float factor) {
 		foreach (string id in Helpers.SeparateString(targets)) {
 			Card card = StockCardForID(id);
 			if (card != null) {
@@ -97,7 +97,7 @@ public class StockManager : MonoBehaviour {
 			float down = card.stockDefaultOffsetDown > 0 ? card.stockDefaultOffsetDown : SettingsManager.stockDefaultOffsetDown;
 			float up = card.stockDefaultOffsetUp > 0 ? card.stockDefaultOffsetUp : SettingsManager.stockDefaultOffsetUp;
 			if (card.duration <= 0 && Helpers.RandomBool(chance)) {
-				AdventureTime(card.id, Helpers.RandomBool() ? StockTrend.Up : StockTrend.Down, 0f);
+				StartTrend(card.id, Helpers.RandomBool() ? StockTrend.Up : StockTrend.Down, 0f);
 			}
 			float price;
 			if (card.duration > 0 && card.stockTrend != StockTrend.None) {

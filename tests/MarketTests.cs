@@ -20,7 +20,7 @@ public class MarketTests
 		// one stock close to the cap and falling hard
 		Card low = stocks.stockCards[0];
 		low.price = SettingsManager.stockMaxPrice - 2;
-		stocks.AdventureTime(low.id, StockTrend.Down, 5f);
+		stocks.StartTrend(low.id, StockTrend.Down, 5f);
 		int months = stocks.stockCards[1].stockHistory.Count;
 		for (int month = 0; month < 240; month++)
 		{
@@ -32,7 +32,7 @@ public class MarketTests
 	}
 
 	[Fact]
-	public void AdventureTimeMovesTheNamedStocksTheirWay()
+	public void StartTrendMovesTheNamedStocksTheirWay()
 	{
 		Harness.Boot();
 		Harness.NewGame(false);
@@ -40,8 +40,8 @@ public class MarketTests
 		Card up = stocks.stockCards[0], down = stocks.stockCards[1];
 		up.price = -10000;
 		down.price = -10000;
-		stocks.AdventureTime(up.id + "," + down.id + "#x", StockTrend.Up, 2f);
-		stocks.AdventureTime(down.id, StockTrend.Down, 2f);
+		stocks.StartTrend(up.id + "," + down.id + "#x", StockTrend.Up, 2f);
+		stocks.StartTrend(down.id, StockTrend.Down, 2f);
 		for (int month = 0; month < 2; month++)
 			stocks.MonthlyUpdate();
 		Assert.True(up.price < -10000, "rising value: the price goes below " + up.price);
