@@ -409,12 +409,12 @@ public class Card
                 // The bonus is taken as an absolute amount and then signed by the bonus alone. For
                 // example, income 1000 and bonusBusiness -0.2 give 800, and income -1000 with
                 // bonus 0.2 gives -800.
-                int num = Mathf.Abs((int)(this._income * this.bonusBusiness));
+                int bonusIncome = Mathf.Abs((int)(this._income * this.bonusBusiness));
                 if (this.bonusBusiness < 0f)
                 {
-                    num *= -1;
+                    bonusIncome *= -1;
                 }
-                result = this._income + num;
+                result = this._income + bonusIncome;
             }
             else
             {
