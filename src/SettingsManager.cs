@@ -473,7 +473,7 @@ public class SettingsManager : MonoBehaviour {
 				// Unmatched object values are flattened: their keys are read as if top-level, so
 				// grouping sections in the file does not change which statics they set. A later
 				// duplicate key overwrites an earlier one.
-				ParseSettingsFromJSONObject(jsonData.list[i]);
+				ParseSettingsFromJSONObject(jsonObj);
 			} else {
 				Debug.LogWarning("settings.json: unknown key '" + key + "'");
 			}
