@@ -392,15 +392,15 @@ public class EventView : MonoBehaviour
                     string bonusROIText = "";
                     if (bonus != 0)
                     {
-                        double bonusROIDouble = ((float)(Helpers.MoneyCeil(income * bonus, 1f) * 12) / -card.price);
-                        bonusROIDouble = Math.Round(bonusROIDouble, 1);
-                        if (bonus > 0 && bonusROIDouble != 0f)
+                        double bonusROI = ((float)(Helpers.MoneyCeil(income * bonus, 1f) * 12) / -card.price);
+                        bonusROI = Math.Round(bonusROI, 1);
+                        if (bonus > 0 && bonusROI != 0f)
                         {
-                            bonusROIText = "(+" + bonusROIDouble.ToString("P0") + ")";
+                            bonusROIText = "(+" + bonusROI.ToString("P0") + ")";
                         }
-                        if (bonus < 0 && bonusROIDouble != 0f)
+                        if (bonus < 0 && bonusROI != 0f)
                         {
-                            bonusROIText = "(" + bonusROIDouble.ToString("P0") + ")";
+                            bonusROIText = "(" + bonusROI.ToString("P0") + ")";
                         }
                     }
                     OutputElementView(Localization.StringForKey("card_roi"), roi.ToString("P0"), bonusROIText);
